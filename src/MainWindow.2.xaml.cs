@@ -1,0 +1,1016 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using GMap.NET;
+
+namespace Drone_Mission_Factory
+{
+    public partial class MainWindow : Window
+    {
+        /// <summary>
+        /// Loads the settings file or creates it with defaults, then fills the settings panel. It
+        /// also makes sure the working folders and default KML template exist, positions the map
+        /// and fills the colour lists. The settings must be settled before any control is filled.
+        /// The folders are checked afterwards because their paths may come from the file.
+        /// </summary>
+        private void InitialiseSettings()
+        {
+            string appFolder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            string newPath = Path.Combine(appFolder, "DMF Files");
+            // AppFolder is rebuilt from the current user's Documents folder on every start. It is
+            // never read from or written to the settings file here.
+            appSettings.AppFolder = newPath;
+
+            // The base directory for the application
+            if (!Directory.Exists(appSettings.AppFolder))
+
+            {
+                // CreateDirectory also creates any missing parent folders and returns without
+                // error if the folder already exists. The folder must be in place before the
+                // settings file is looked for inside it.
+                Directory.CreateDirectory(appSettings.AppFolder);
+            }
+
+            // If this file does not exist, then neither of the paths for either project or template will be valid
+            if (!File.Exists(Path.Combine(appSettings.AppFolder, "AppInfo.ini")))
+            {
+                // so, we are starting from scratch, then we need to set the valid paths based on the new app directory
+                // and save everything
+                appSettings.ProjectsFolder = Path.Combine(appSettings.AppFolder,appSettings.ProjectsFolder);
+                appSettings.TemplatesPath = Path.Combine(appSettings.AppFolder, appSettings.TemplatesPath);
+                // "Metric" must equal the first measuring system entry below exactly for the
+                // dropdown to preselect it.
+                appSettings.MeasuringSystem = "Metric";
+
+                // do not need to loop through grids for sizing, this is a first run situation
+                // so, just save everything with the defaults
+                UpdateOrCreateIniValue("ProjectsFolder", appSettings.ProjectsFolder);
+                // These are the absolute paths built above, so later runs read full paths back and
+                // the else branch does no combining of its own.
+                UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath);
+                UpdateOrCreateIniValue("TemplateName", appSettings.TemplateName);
+                UpdateOrCreateIniValue("MissionPrefix", appSettings.MissionPrefix);
+                UpdateOrCreateIniValue("MeasuringSystem", appSettings.MeasuringSystem);
+
+                // Numbers and flags are stored with ToString. A bool gives "True" or "False",
+                // which Convert.ToBoolean and Boolean.TryParse read back without regard to case.
+                UpdateOrCreateIniValue("ProjectsPanelGridWidthExpanded", appSettings.ProjectsPanelGridWidthExpanded.ToString());
+                UpdateOrCreateIniValue("ProjectsPanelGridWidthCollapsed", appSettings.ProjectsPanelGridWidthCollapsed.ToString());
+                UpdateOrCreateIniValue("MissionsPanelGridWidthExpanded", appSettings.MissionsPanelGridWidthExpanded.ToString());
+                UpdateOrCreateIniValue("MissionsPanelGridWidthCollapsed", appSettings.MissionsPanelGridWidthCollapsed.ToString());
+
+
+                UpdateOrCreateIniValue("PolygonSliceIntermediateMarkerDistance", appSettings.PolygonSliceIntermediateMarkerDistance.ToString());
+                UpdateOrCreateIniValue("SplitMarkersIntermediateMarkerDistance", appSettings.SplitMarkersIntermediateMarkerDistance.ToString());
+
+                UpdateOrCreateIniValue("SnapMapToMissionOnSelect", appSettings.SnapMapToMissionOnSelect.ToString());
+                UpdateOrCreateIniValue("MapProvider", appSettings.MapProvider.ToString());
+
+                UpdateOrCreateIniValue("AutomaticFileNamingEnabled", appSettings.AutomaticFileNamingEnabled.ToString());
+                UpdateOrCreateIniValue("ShowCentreCrossHair", appSettings.ShowCentreCrossHair.ToString());
+                UpdateOrCreateIniValue("DefaultLocationOnStartup", appSettings.DefaultLocationOnStartup.ToString());
+
+                // Colours are saved as the names held in appSettings. To be preselected on a later
+                // start, a name must match an entry of the colour list below exactly, including
+                // case.
+                UpdateOrCreateIniValue("UnselectedMarkerColour", appSettings.UnselectedMarkerColour.ToString());
+                UpdateOrCreateIniValue("SelectedFirstMarkerColour", appSettings.SelectedFirstMarkerColour.ToString());
+                UpdateOrCreateIniValue("SelectedMarkerColour", appSettings.SelectedMarkerColour.ToString());
+                UpdateOrCreateIniValue("SelectedPolygonColour", appSettings.SelectedPolygonColour.ToString());
+                UpdateOrCreateIniValue("UnselectedPolygonColour", appSettings.UnselectedPolygonColour.ToString());
+                UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", appSettings.CurrentlySelectedMarkerColour.ToString());
+
+                UpdateOrCreateIniValue("MovingMarkerColour", appSettings.MovingMarkerColour.ToString());
+
+            }
+            
+
+            // if we do have settings already, most likely the first three will be valid
+            else
+            {
+               // Every key below follows the same rule. An empty read counts as a missing key, and
+               // the current default is written back so the key exists next time. A non-empty
+               // value that fails to convert keeps the in-memory default and leaves the file
+               // untouched.
+               var MovingMarkerColour = ReadIniValue("MovingMarkerColour");
+                if (MovingMarkerColour != "")
+                {
+                    try
+                    {
+                        // The converted colour is thrown away, because the call only checks that
+                        // WPF can read the text. A rejected value leaves the default in
+                        // appSettings and stays unchanged in the file, since only an empty value
+                        // is written back. Hex forms such as #FF00FF00 pass this check as well as
+                        // named colours.
+                        var color = ColorConverter.ConvertFromString(MovingMarkerColour);
+                        // The text is stored exactly as read, not normalised. Its spelling and
+                        // case are what the colour dropdowns compare against further down.
+                        appSettings.MovingMarkerColour  = MovingMarkerColour;
+                    }
+                    catch (FormatException)
+                    {
+                        // Invalid color format
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("MovingMarkerColour", appSettings.MovingMarkerColour.ToString());
+                }
+
+                var CurrentlySelectedMarkerColour = ReadIniValue("CurrentlySelectedMarkerColour");
+                if (CurrentlySelectedMarkerColour != "")
+                {
+                    try
+                    {
+                        var color = ColorConverter.ConvertFromString(CurrentlySelectedMarkerColour);
+                        appSettings.CurrentlySelectedMarkerColour = CurrentlySelectedMarkerColour;
+                    }
+                    catch (FormatException)
+                    {
+                        // Invalid color format
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", appSettings.CurrentlySelectedMarkerColour.ToString());
+                }
+
+                var UnselectedPolygonColour = ReadIniValue("UnselectedPolygonColour");
+                if (UnselectedPolygonColour != "")
+                {
+                    try
+                    {
+                        var color = ColorConverter.ConvertFromString(UnselectedPolygonColour);
+                        appSettings.UnselectedPolygonColour = UnselectedPolygonColour;
+                    }
+                    catch (FormatException)
+                    {
+                        // Invalid color format
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("UnselectedPolygonColour", appSettings.UnselectedPolygonColour.ToString());
+                }
+
+                var SelectedPolygonColour = ReadIniValue("SelectedPolygonColour");
+                if (SelectedPolygonColour != "")
+                {
+                    try
+                    {
+                        var color = ColorConverter.ConvertFromString(SelectedPolygonColour);
+                        appSettings.SelectedPolygonColour = SelectedPolygonColour;
+                    }
+                    catch (FormatException)
+                    {
+                        // Invalid color format
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("SelectedPolygonColour", appSettings.SelectedPolygonColour.ToString());
+                }
+
+                var SelectedMarkerColour = ReadIniValue("SelectedMarkerColour");
+                if (SelectedMarkerColour != "")
+                {
+                    try
+                    {
+                        var color = ColorConverter.ConvertFromString(SelectedMarkerColour);
+                        appSettings.SelectedMarkerColour = SelectedMarkerColour;
+                    }
+                    catch (FormatException)
+                    {
+                        // Invalid color format
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("SelectedMarkerColour", appSettings.SelectedMarkerColour.ToString());
+                }
+
+                var SelectedFirstMarkerColour = ReadIniValue("SelectedFirstMarkerColour");
+                if (SelectedFirstMarkerColour != "")
+                {
+                    try
+                    {
+                        var color = ColorConverter.ConvertFromString(SelectedFirstMarkerColour);
+                        appSettings.SelectedFirstMarkerColour = SelectedFirstMarkerColour;
+                    }
+                    catch (FormatException)
+                    {
+                        // Invalid color format
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("SelectedFirstMarkerColour", appSettings.SelectedFirstMarkerColour.ToString());
+                }
+
+                var UnselectedMarkerColour = ReadIniValue("UnselectedMarkerColour");
+                if (UnselectedMarkerColour != "")
+                {
+                    try
+                    {
+                        var color = ColorConverter.ConvertFromString(UnselectedMarkerColour);
+                        appSettings.UnselectedMarkerColour = UnselectedMarkerColour;
+                    }
+                    catch (FormatException)
+                    {
+                        // Invalid color format
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("UnselectedMarkerColour", appSettings.UnselectedMarkerColour.ToString());
+                }
+
+
+                var DefaultLocationOnStartup = ReadIniValue("DefaultLocationOnStartup");
+                if (DefaultLocationOnStartup != "")
+                {
+                    try
+                    {
+                        // Any non-empty text is accepted without checking. It is handed to
+                        // SetMapPosition further down.
+                        appSettings.DefaultLocationOnStartup = DefaultLocationOnStartup;
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("DefaultLocationOnStartup", appSettings.DefaultLocationOnStartup.ToString());
+                }
+
+
+                var ShowCentreCrossHair = ReadIniValue("ShowCentreCrossHair");
+                if (ShowCentreCrossHair != "")
+                {
+                    try
+                    {
+                        // Convert.ToBoolean accepts only "True" or "False", in any case and with
+                        // surrounding spaces. Anything else throws, and the default stays.
+                        appSettings.ShowCentreCrossHair = Convert.ToBoolean(ShowCentreCrossHair);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("ShowCentreCrossHair", appSettings.ShowCentreCrossHair.ToString());
+                }
+
+
+                var AutomaticFileNamingEnabled = ReadIniValue("AutomaticFileNamingEnabled");
+                if (AutomaticFileNamingEnabled != "")
+                {
+                    try
+                    {
+                        bool result;
+                        // Unlike the other flags, a value that TryParse rejects turns automatic
+                        // naming on instead of keeping the default. Only "true" or "false" keeps
+                        // the stored choice, in any case and with surrounding spaces allowed.
+                        bool success = Boolean.TryParse(AutomaticFileNamingEnabled, out result);
+                        if (success)
+                        {
+                            if (result == true)
+                            {
+                                appSettings.AutomaticFileNamingEnabled = true;
+                            }
+                            else
+                            {
+                                appSettings.AutomaticFileNamingEnabled = false;
+                            }
+                        }
+                        else
+                        {
+                            appSettings.AutomaticFileNamingEnabled = true;
+                        }
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("AutomaticFileNamingEnabled", appSettings.AutomaticFileNamingEnabled.ToString());
+                }
+
+
+                // The paths are taken as stored and may name folders that no longer exist. Such
+                // folders are recreated after the panel has been filled.
+                var ProjectsFolder = ReadIniValue("ProjectsFolder");
+                if (ProjectsFolder != "")
+                {
+                    try
+                    {
+                        appSettings.ProjectsFolder = ProjectsFolder;
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    // Unlike the first-run branch, the default written back here is not combined
+                    // with the app folder first.
+                    UpdateOrCreateIniValue("ProjectsFolder", appSettings.ProjectsFolder.ToString());
+                }
+
+                var TemplatesPath = ReadIniValue("TemplatesPath");
+                if (TemplatesPath != "")
+                {
+                    try
+                    {
+                        appSettings.TemplatesPath = TemplatesPath;
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath.ToString());
+                }
+
+                var TemplatesName = ReadIniValue("TemplatesName");
+                if (TemplatesName != "")
+                {
+                    try
+                    {
+                        appSettings.TemplateName = TemplatesName;
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("TemplateName", appSettings.TemplateName.ToString());
+                }
+
+                var MissionPrefix = ReadIniValue("MissionPrefix");
+                if (MissionPrefix != "")
+                {
+                    try
+                    {
+                        appSettings.MissionPrefix = MissionPrefix;
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("MissionPrefix", appSettings.MissionPrefix.ToString());
+                }
+
+                var MeasuringSystem = ReadIniValue("MeasuringSystem");
+                if (MeasuringSystem != "")
+                {
+                    try
+                    {
+                        // The value is not checked against the dropdown entries. Anything other
+                        // than "Metric" or "Imperial" is kept, and the dropdown is left without a
+                        // selection.
+                        appSettings.MeasuringSystem = MeasuringSystem;
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("MeasuringSystem", appSettings.MeasuringSystem.ToString());
+                }
+
+                var MapProvider = ReadIniValue("MapProvider");
+                if (MapProvider != "")
+                {
+                    try
+                    {
+                        // Only "Bing Hybrid", "Google Hybrid" or "OpenStreet" will be preselected
+                        // in the map provider dropdown. Any other text is kept as it is.
+                        appSettings.MapProvider = MapProvider;
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("MapProvider", appSettings.MapProvider.ToString());
+                }
+
+                var SnapMapToMissionOnSelect = ReadIniValue("SnapMapToMissionOnSelect");
+                if (SnapMapToMissionOnSelect != "")
+                {
+                    try
+                    {
+                        appSettings.SnapMapToMissionOnSelect = Convert.ToBoolean(SnapMapToMissionOnSelect);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("SnapMapToMissionOnSelect", appSettings.SnapMapToMissionOnSelect.ToString());
+                }
+
+                var ProjectsPanelGridWidthExpanded = ReadIniValue("ProjectsPanelGridWidthExpanded");
+                if (ProjectsPanelGridWidthExpanded != "")
+                {
+                    try
+                    {
+                        // Convert.ToInt32 throws on text such as "250.5" or on values beyond the
+                        // int range. Both are swallowed and the default width is kept. No range
+                        // check is made, so zero or negative widths are accepted.
+                        appSettings.ProjectsPanelGridWidthExpanded = Convert.ToInt32(ProjectsPanelGridWidthExpanded);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("ProjectsPanelGridWidthExpanded", appSettings.ProjectsPanelGridWidthExpanded.ToString());
+                }
+
+                var ProjectsPanelGridWidthCollapsed = ReadIniValue("ProjectsPanelGridWidthCollapsed");
+                if (ProjectsPanelGridWidthCollapsed != "")
+                {
+                    try
+                    {
+                        appSettings.ProjectsPanelGridWidthCollapsed = Convert.ToInt32(ProjectsPanelGridWidthCollapsed);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("ProjectsPanelGridWidthCollapsed", appSettings.ProjectsPanelGridWidthCollapsed.ToString());
+                }
+
+                var MissionsPanelGridWidthExpanded = ReadIniValue("MissionsPanelGridWidthExpanded");
+                if (MissionsPanelGridWidthExpanded != "")
+                {
+                    try
+                    {
+                        appSettings.MissionsPanelGridWidthExpanded = Convert.ToInt32(MissionsPanelGridWidthExpanded);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("MissionsPanelGridWidthExpanded", appSettings.MissionsPanelGridWidthExpanded.ToString());
+                }
+
+                var MissionsPanelGridWidthCollapsed = ReadIniValue("MissionsPanelGridWidthCollapsed");
+                if (MissionsPanelGridWidthCollapsed != "")
+                {
+                    try
+                    {
+                        appSettings.MissionsPanelGridWidthCollapsed = Convert.ToInt32(MissionsPanelGridWidthCollapsed);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("MissionsPanelGridWidthCollapsed", appSettings.MissionsPanelGridWidthCollapsed.ToString());
+                }
+
+                var PolygonSliceIntermediateMarkerDistance = ReadIniValue("PolygonSliceIntermediateMarkerDistance");
+                if (PolygonSliceIntermediateMarkerDistance != "")
+                {
+                    try
+                    {
+                        // The same conversion rule as the panel widths applies. A stored "12.5" is
+                        // rejected and the default distance is kept.
+                        appSettings.PolygonSliceIntermediateMarkerDistance = Convert.ToInt32(PolygonSliceIntermediateMarkerDistance);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("PolygonSliceIntermediateMarkerDistance", appSettings.PolygonSliceIntermediateMarkerDistance.ToString());
+                }
+
+                var SplitMarkersIntermediateMarkerDistance = ReadIniValue("SplitMarkersIntermediateMarkerDistance");
+                if (SplitMarkersIntermediateMarkerDistance != "")
+                {
+                    try
+                    {
+                        appSettings.SplitMarkersIntermediateMarkerDistance = Convert.ToInt32(SplitMarkersIntermediateMarkerDistance);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+                else
+                {
+                    UpdateOrCreateIniValue("SplitMarkersIntermediateMarkerDistance", appSettings.SplitMarkersIntermediateMarkerDistance.ToString());
+                }
+            }
+            
+
+            // we can now go ahead and set all the settings value that we have 
+            // either new settings from the call above to UpdateOrCreateIniValue, or from existing settings
+            // get the settings menu up and ready to go
+            
+
+            DisarmSettingsChangedEvents = true;
+            // DisarmSettingsChangedEvents is set just before the controls are filled. It is not
+            // cleared anywhere in this method, so it is still set when the method returns.
+            DMFSettingsProjectsDirectory.Text = appSettings.ProjectsFolder;
+            DMFSettingsKMLTemplatesDirectory.Text = appSettings.TemplatesPath;
+            DMFSettingsKMLTemplateName.Text = appSettings.TemplateName;
+            DMFSettingsMissionNamePrefix.Text = appSettings.MissionPrefix;
+            DMFSettingsPolygonSliceIntermediateMarkerDistance.Text = appSettings.PolygonSliceIntermediateMarkerDistance.ToString();
+            DMFSettingsSplitMarkersIntermediateMarkerDistance.Text = appSettings.SplitMarkersIntermediateMarkerDistance.ToString();
+            DMFSettingsDefaultLocationOnStartup.Text = appSettings.DefaultLocationOnStartup;
+            DMFSettingsShowCentreCrossHair.IsChecked = appSettings.ShowCentreCrossHair;
+            DMFSettingsAutomaticFileNamingEnabled.IsChecked = appSettings.AutomaticFileNamingEnabled;
+
+
+            // if the path in the settings file we just got/created doesn't exist anymore for whatever reason
+            // e.g. renamed the directory outside of the program
+            // create the directory again
+            if (!Directory.Exists(appSettings.ProjectsFolder))
+            {
+                try
+                {
+                    // Path.Combine with a single element returns it unchanged, so this creates
+                    // ProjectsFolder itself, along with its parents. A failure such as an invalid
+                    // path or a missing permission is swallowed, and the folder may still be
+                    // absent afterwards.
+                    Directory.CreateDirectory(Path.Combine(new string[] { appSettings.ProjectsFolder })); 
+                }
+                catch
+                {
+
+                }
+            }
+
+            // as above, but for KML! heh
+            if (!Directory.Exists(appSettings.TemplatesPath))
+            {
+                try
+                {
+                    // A failure here is swallowed as well, so TemplatesPath may still be absent
+                    // after this.
+                    Directory.CreateDirectory(appSettings.TemplatesPath);
+                }
+                catch
+                {
+
+                }
+            }
+
+            if (!File.Exists(Path.Combine(appSettings.TemplatesPath, appSettings.TemplateName))) 
+            {
+
+                // This is a minimal KML 2.2 document, one line per array element. It holds a
+                // single placemark tagged with layertype polygon and an empty outer ring.
+                string[] content = { 
+                    "<?xml version=\"1.0\" encoding=\"utf-8\"?>",
+                    "<kml xmlns=\"http://www.opengis.net/kml/2.2\">",
+                    "  <Document>",
+                    "    <Placemark>",
+                    "      <ExtendedData>",
+                    "        <Data name=\"layertype\">",
+                    "          <value>polygon</value>",
+                    "        </Data>",
+                    "      </ExtendedData>",
+                    "      <Polygon>",
+                    "        <outerBoundaryIs>",
+                    "          <LinearRing>",
+                    "            <coordinates></coordinates>",
+                    "          </LinearRing>",
+                    "        </outerBoundaryIs>",
+                    "      </Polygon>",
+                    "    </Placemark>",
+                    "  </Document>",
+                    "</kml>" };
+
+                try
+                {
+                    // WriteAllLines writes UTF-8 without a byte order mark, in line with the
+                    // declaration on the first line. It replaces any file already at that path.
+                    File.WriteAllLines(Path.Combine(newPath, "KMLTemplates", "DMFTemplate.kml"), content);
+                }
+                catch
+                {
+
+                }
+            }
+           
+            // setup the dropdown & indicate current setting
+            System.Windows.Controls.ComboBox measuringSystemDropdown = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsMeasuringSystem");
+            // An entry must equal the stored MeasuringSystem exactly, including case, because the
+            // comparison below trims only the item text.
+            List<string> measuringSystems = new List<string>() { "Metric", "Imperial" };
+
+            // FindName returns null when no element has that name, and in that case the dropdown
+            // is left untouched.
+            if (measuringSystemDropdown != null)
+            {
+                // Add the items to the ComboBox
+                foreach (string system in measuringSystems)
+                {
+                    ComboBoxItem item = new ComboBoxItem();
+                    item.Content = system;
+                    // Items are appended, not replaced, so running this method a second time would
+                    // list every entry twice. The same holds for every list filled below.
+                    measuringSystemDropdown.Items.Add(item);
+
+                }
+
+                int ICtr = 0;
+                foreach (ComboBoxItem item in measuringSystemDropdown.Items)
+                {
+                    // ICtr advances in step with the foreach, so Items[ICtr] is the same element
+                    // as item.
+                    if (((ComboBoxItem)measuringSystemDropdown.Items[ICtr]).Content.ToString().Trim() == appSettings.MeasuringSystem)
+                    {
+                        measuringSystemDropdown.SelectedItem = item;
+                        break;
+                    }
+                    ICtr++;
+                }
+            }
+
+            // setup the dropdown & indicate current setting
+            System.Windows.Controls.ComboBox mapProvidernDropdown = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsMapProvider");
+            // Only these texts can be preselected. The stored MapProvider is compared exactly,
+            // including case and spacing.
+            List<string> mapProviders = new List<string>() { "Bing Hybrid", "Google Hybrid", "OpenStreet"};
+
+            if (mapProvidernDropdown != null)
+            {
+                // Add the items to the ComboBox
+                foreach (string system in mapProviders)
+                {
+                    ComboBoxItem item = new ComboBoxItem();
+                    item.Content = system;
+                    mapProvidernDropdown.Items.Add(item);
+                }
+
+                int ICtr = 0;
+                // Set the SelectedItem property based on input string
+                foreach (ComboBoxItem item in mapProvidernDropdown.Items)
+                {
+                    if (((ComboBoxItem)mapProvidernDropdown.Items[ICtr]).Content.ToString().Trim() == appSettings.MapProvider)
+                    {
+                        mapProvidernDropdown.SelectedItem = item;
+                        break;
+                    }
+                    ICtr++;
+                }
+
+            }
+
+            // setup the checkbox and indicate current setting
+
+            System.Windows.Controls.CheckBox sCheckbox = (System.Windows.Controls.CheckBox)this.FindName("DMFSettingsSnapToMissionOnSelect");
+            sCheckbox.IsChecked = appSettings.SnapMapToMissionOnSelect;
+
+            // setup FINAL settings
+            if (appSettings.ShowCentreCrossHair)
+            {
+                mapView.ShowCenter = appSettings.ShowCentreCrossHair;
+            }
+
+            // An empty location skips repositioning, and the map keeps the position it already
+            // has.
+            if (appSettings.DefaultLocationOnStartup != "")
+            {
+                SetMapPosition(appSettings.DefaultLocationOnStartup);
+            }
+
+            // setup the wp marker colour settings
+            List<string> colourNames = new List<string>()
+                        {
+                            "AliceBlue",
+                            "AntiqueWhite",
+                            "Aqua",
+                            "Aquamarine",
+                            "Azure",
+                            "Beige",
+                            "Bisque",
+                            "Black",
+                            "BlanchedAlmond",
+                            "Blue",
+                            "BlueViolet",
+                            "Brown",
+                            "BurlyWood",
+                            "CadetBlue",
+                            "Chartreuse",
+                            "Coral",
+                            "CornflowerBlue",
+                            "Crimson",
+                            "Cyan",
+                            "DarkCyan",
+                            "DarkMagenta",
+                            "DarkOliveGreen",
+                            "DarkSlateBlue",
+                            "DarkTurquoise",
+                            "DimGray",
+                            "Firebrick",
+                            "ForestGreen",
+                            "Fuchsia",
+                            "Gold",
+                            "Goldenrod",
+                            "Gray",
+                            "Green",
+                            "GreenYellow",
+                            "Lavender",
+                            "LightCoral",
+                            "LightBlue",
+                            "LightGreen",
+                            "LightYellow",
+                            "LightSkyBlue",
+                            "LightSteelBlue",
+                            "Lime",
+                            "LimeGreen",
+                            "Maroon",
+                            "MediumAquaMarine",
+                            "MediumBlue",
+                            "MediumOrchid",
+                            "MediumPurple",
+                            "MediumSeaGreen",
+                            "MediumSlateBlue",
+                            "MediumSpringGreen",
+                            "MediumTurquoise",
+                            "MediumVioletRed",
+                            "MidnightBlue",
+                            "MintCream",
+                            "MistyRose",
+                            "Moccasin",
+                            "Navy",
+                            "Olive",
+                            "OliveDrab",
+                            "Orange",
+                            "OrangeRed",
+                            "Orchid",
+                            "PaleGreen",
+                            "PaleTurquoise",
+                            "PapayaWhip",
+                            "PeachPuff",
+                            "Peru",
+                            "Pink",
+                            "Plum",
+                            "PowderBlue",
+                            "Purple",
+                            "Red",
+                            "RosyBrown",
+                            "RoyalBlue",
+                            "SaddleBrown",
+                            "Salmon",
+                            "SandyBrown",
+                            "SeaShell",
+                            "Sienna",
+                            "Silver",
+                            "SkyBlue",
+                            "SlateBlue",
+                            "SlateGray",
+                            "Snow",
+                            "SpringGreen",
+                            "SteelBlue",
+                            "Tan",
+                            "Teal",
+                            "Thistle",
+                            "Tomato",
+                            "Turquoise",
+                            "Violet",
+                            "Wheat",
+                            "White",
+                            "WhiteSmoke",
+                            "Yellow",
+                            "YellowGreen"
+                        };
+            // The names must be ones ColorConverter accepts, because the saved choice is checked
+            // with it on the next start. Items are plain strings here rather than ComboBoxItem,
+            // and the Cast<string> below relies on that. Adding any other item type would make it
+            // throw InvalidCastException.
+            System.Windows.Controls.ComboBox cbDMFSettingsUnselectedMarkerColour = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsUnselectedMarkerColour");
+            foreach (string colourName in colourNames)
+            {
+                cbDMFSettingsUnselectedMarkerColour.Items.Add(colourName);
+            }
+            // The match is an exact, case-sensitive string compare, so a saved "red" does not
+            // select "Red". IndexOf then gives the first position of that name, and the list holds
+            // each name once.
+            int? itemIndex = cbDMFSettingsUnselectedMarkerColour.Items
+                            .Cast<string>()
+                            .Where(item => item == appSettings.UnselectedMarkerColour)
+                            .Select(item => cbDMFSettingsUnselectedMarkerColour.Items.IndexOf(item))
+                            .FirstOrDefault();
+            if (itemIndex != null)
+            {
+                cbDMFSettingsUnselectedMarkerColour.SelectedIndex = (int)itemIndex;
+            } 
+            else
+            {
+                cbDMFSettingsUnselectedMarkerColour.SelectedIndex = 0;
+            }
+
+
+            // The list is filled and its entry selected the same way as for the unselected marker
+            // colour above.
+            System.Windows.Controls.ComboBox cbDMFSettingsSelectedFirstMarkerColour = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsSelectedFirstMarkerColour");
+            foreach (string colourName in colourNames)
+            {
+                cbDMFSettingsSelectedFirstMarkerColour.Items.Add(colourName);
+            }
+            itemIndex = null;
+            itemIndex = cbDMFSettingsSelectedFirstMarkerColour.Items
+                            .Cast<string>()
+                            .Where(item => item == appSettings.SelectedFirstMarkerColour)
+                            .Select(item => cbDMFSettingsSelectedFirstMarkerColour.Items.IndexOf(item))
+                            .FirstOrDefault();
+            if (itemIndex != null)
+            {
+                cbDMFSettingsSelectedFirstMarkerColour.SelectedIndex = (int)itemIndex;
+            }
+            else
+            {
+                cbDMFSettingsSelectedFirstMarkerColour.SelectedIndex = 0;
+            }
+
+
+            System.Windows.Controls.ComboBox cbDMFSettingsSelectedMarkerColour = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsSelectedMarkerColour");
+            foreach (string colourName in colourNames)
+            {
+                cbDMFSettingsSelectedMarkerColour.Items.Add(colourName);
+            }
+            itemIndex = null;
+            itemIndex = cbDMFSettingsSelectedMarkerColour.Items
+                            .Cast<string>()
+                            .Where(item => item == appSettings.SelectedMarkerColour)
+                            .Select(item => cbDMFSettingsSelectedMarkerColour.Items.IndexOf(item))
+                            .FirstOrDefault();
+            if (itemIndex != null)
+            {
+                cbDMFSettingsSelectedMarkerColour.SelectedIndex = (int)itemIndex;
+            }
+            else
+            {
+                cbDMFSettingsSelectedMarkerColour.SelectedIndex = 0;
+            }
+
+            System.Windows.Controls.ComboBox cbDMFSettingsSelectedPolygonColour = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsSelectedPolygonColour");
+            foreach (string colourName in colourNames)
+            {
+                cbDMFSettingsSelectedPolygonColour.Items.Add(colourName);
+            }
+            itemIndex = null;
+            itemIndex = cbDMFSettingsSelectedPolygonColour.Items
+                            .Cast<string>()
+                            .Where(item => item == appSettings.SelectedPolygonColour)
+                            .Select(item => cbDMFSettingsSelectedPolygonColour.Items.IndexOf(item))
+                            .FirstOrDefault();
+            if (itemIndex != null)
+            {
+                cbDMFSettingsSelectedPolygonColour.SelectedIndex = (int)itemIndex;
+            }
+            else
+            {
+                cbDMFSettingsSelectedPolygonColour.SelectedIndex = 0;
+            }
+
+            System.Windows.Controls.ComboBox cbDMFSettingsUnselectedPolygonColour = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsUnselectedPolygonColour");
+            foreach (string colourName in colourNames)
+            {
+                cbDMFSettingsUnselectedPolygonColour.Items.Add(colourName);
+            }
+            Thread.Sleep(500);
+
+
+
+            itemIndex = null;
+            for (int i = 0; i < cbDMFSettingsUnselectedPolygonColour.Items.Count - 1; i++)
+            {
+                object item = cbDMFSettingsUnselectedPolygonColour.Items[i];
+                if (cbDMFSettingsUnselectedPolygonColour.Items[i] == appSettings.UnselectedPolygonColour)
+                {
+                    itemIndex = i;
+                    break;
+                }
+            }
+            itemIndex = cbDMFSettingsUnselectedPolygonColour.Items
+                            .Cast<string>()
+                            .Where(item => item == appSettings.UnselectedPolygonColour)
+                            .Select(item => cbDMFSettingsUnselectedPolygonColour.Items.IndexOf(item))
+                            .FirstOrDefault();
+            if (itemIndex != null)
+            {
+                cbDMFSettingsUnselectedPolygonColour.SelectedIndex = (int)itemIndex;
+            }
+            else
+            {
+                cbDMFSettingsUnselectedPolygonColour.SelectedIndex = 0;
+            }
+
+            System.Windows.Controls.ComboBox cbDMFSettingsCurrentlySelectedMarkerColour = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsCurrentlySelectedMarkerColour");
+            foreach (string colourName in colourNames)
+            {
+                cbDMFSettingsCurrentlySelectedMarkerColour.Items.Add(colourName);
+            }
+            itemIndex = null;
+            itemIndex = cbDMFSettingsCurrentlySelectedMarkerColour.Items
+                            .Cast<string>()
+                            .Where(item => item == appSettings.CurrentlySelectedMarkerColour)
+                            .Select(item => cbDMFSettingsCurrentlySelectedMarkerColour.Items.IndexOf(item))
+                            .FirstOrDefault();
+            if (itemIndex != null)
+            {
+                cbDMFSettingsCurrentlySelectedMarkerColour.SelectedIndex = (int)itemIndex;
+            }
+            else
+            {
+                cbDMFSettingsCurrentlySelectedMarkerColour.SelectedIndex = 0;
+            }
+
+            System.Windows.Controls.ComboBox cbDMFSettingsMovingMarkerColour = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsMovingMarkerColour");
+            foreach (string colourName in colourNames)
+            {
+                cbDMFSettingsMovingMarkerColour.Items.Add(colourName);
+            }
+            itemIndex = null;
+            itemIndex = cbDMFSettingsMovingMarkerColour.Items
+                            .Cast<string>()
+                            .Where(item => item == appSettings.MovingMarkerColour)
+                            .Select(item => cbDMFSettingsMovingMarkerColour.Items.IndexOf(item))
+                            .FirstOrDefault();
+            if (itemIndex != null)
+            {
+                cbDMFSettingsMovingMarkerColour.SelectedIndex = (int)itemIndex;
+            }
+            else
+            {
+                cbDMFSettingsMovingMarkerColour.SelectedIndex = 0;
+            }
+        }
+    } 
+    
+}
