@@ -374,7 +374,7 @@ namespace Drone_Mission_Factory
                     UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath.ToString());
                 }
 
-                var TemplatesName = ReadIniValue("TemplatesName");
+                var TemplatesName = ReadIniValue("TemplateName");
                 if (TemplatesName != "")
                 {
                     try
@@ -656,7 +656,7 @@ namespace Drone_Mission_Factory
                 {
                     // WriteAllLines writes UTF-8 without a byte order mark, in line with the
                     // declaration on the first line. It replaces any file already at that path.
-                    File.WriteAllLines(Path.Combine(newPath, "KMLTemplates", "DMFTemplate.kml"), content);
+                    File.WriteAllLines(Path.Combine(appSettings.TemplatesPath, appSettings.TemplateName), content);
                 }
                 catch
                 {

@@ -349,9 +349,9 @@ namespace Drone_Mission_Factory
 								newPolygon.Points.Add(newPoint1);
 							}
 							saveKML(fullPathNewKMLFile, newPolygon.Points);
-							// TotalPoints is left bare here. It is filled in below, once the new
-							// mission has been selected.
-							vm.Missions.Add(new MissionModel { FullPath = fullPathNewKMLFile, Name = convertedFileName, FileName = convertedFileName, DateModified = DateTime.Now.ToString("dd_HH-mm-ss"), PolygonID = newPolygon.PolygonID, SurfaceArea = "Acre: " + String.Format("{0:N5}", calculatePolygonArea(_SelectedOperatingArea.Points)), TotalPoints = "Points " });
+							// TotalPoints and SurfaceArea are left bare here. They are filled in
+							// below, once the new mission has been selected.
+							vm.Missions.Add(new MissionModel { FullPath = fullPathNewKMLFile, Name = convertedFileName, FileName = convertedFileName, DateModified = DateTime.Now.ToString("dd_HH-mm-ss"), PolygonID = newPolygon.PolygonID, TotalPoints = "Points " });
 							
 							mapView.RegenerateShape(_SelectedOperatingArea);
 
@@ -366,6 +366,7 @@ namespace Drone_Mission_Factory
 							// The mission just added is the last item in Missions.
 							vm.SelectedMission = vm.Missions[vm.Missions.Count-1];
 							vm.SelectedMission.TotalPoints = "Points " + _SelectedOperatingArea.Points.Count;
+							vm.SelectedMission.SurfaceArea = createMeasurementString();
 							MissionsList.SelectedItem = vm.Missions[vm.Missions.Count - 1];
 							isMarkerBeingMoved = false;
 						}
@@ -476,7 +477,7 @@ namespace Drone_Mission_Factory
 								MissionModel currentMission = vm.SelectedMission;
 								if (currentMission != null)
 								{
-									currentMission.SurfaceArea = "Acre: " + String.Format("{0:N5}", calculatePolygonArea(_SelectedOperatingArea.Points));
+									currentMission.SurfaceArea = createMeasurementString();
 									currentMission.TotalPoints = "Points " + _SelectedOperatingArea.Points.Count;
 								}
 								//Update the shape with newly added points.

@@ -307,7 +307,7 @@ namespace Drone_Mission_Factory
                     try
                     {
                         // Update the variable with the provided value.
-                        appSettings.TemplatesPath = DMFSettingsKMLTemplateNameValue;
+                        appSettings.TemplateName = DMFSettingsKMLTemplateNameValue;
                         // Writing the cleaned name back changes Text when cleaning altered it. If
                         // this handler is attached to TextChanged, it then runs again on the
                         // cleaned value.
@@ -322,7 +322,7 @@ namespace Drone_Mission_Factory
                     }
 
                     // Update or create the corresponding INI file value.
-                    UpdateOrCreateIniValue("TemplateName", appSettings.TemplatesPath.ToString());
+                    UpdateOrCreateIniValue("TemplateName", appSettings.TemplateName.ToString());
                 }
                 else
                 {

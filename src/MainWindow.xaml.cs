@@ -454,7 +454,7 @@ namespace Drone_Mission_Factory
                     foreach (MissionModel mission in mainViewModel.Missions)
                     {
                         string fullPath = System.IO.Path.Combine(appSettings.ProjectsFolder, theProject.Name, mission.FileName);
-                        XmlReader xmlReader = XmlReader.Create(fullPath);
+                        using XmlReader xmlReader = XmlReader.Create(fullPath);
                         List<PointLatLng> pointsList = new List<PointLatLng>();
                         bool IsFirstPointLatLng = true;
                         try
