@@ -80,7 +80,7 @@ namespace Drone_Mission_Factory
 
                             }
                             int polygonIDindex = 0;
-                            bool polygonIDindexFound = true;
+                            bool polygonIDindexFound = false;
                             for (int i = 0; i < mainViewModel.Missions.Count; i++)
                             {
                                 if (mainViewModel.Missions[i].PolygonID == _SelectedOperatingArea.PolygonID)
