@@ -271,6 +271,8 @@ namespace GMap.NET.WindowsPresentation
         protected override void OnMouseDown(MouseButtonEventArgs e)
         {
             base.OnMouseDown(e);
+            // A pressed map takes the keyboard focus, so the arrow keys move it again.
+            Focus();
             if (CanDragMap && e.ChangedButton == DragButton)
             {
                 Point mouse = e.GetPosition(this);
