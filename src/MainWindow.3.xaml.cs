@@ -185,7 +185,7 @@ namespace Drone_Mission_Factory
             // The map drags with the right button so that the left button stays free for dragging
             // vertex markers.
             mapView.DragButton = MouseButton.Right;
-            mapView.ShowCenter = true;
+            mapView.ShowCenter = appSettings.ShowCentreCrossHair;
         }
         private void InitializeMap()
         {
@@ -561,13 +561,13 @@ namespace Drone_Mission_Factory
                 }else if (appSettings.MeasuringSystem == "Imperial")
                 {
 
-                    // Feet come from whole metres only, and inches only from the centimetre part.
-                    // For example, 12 m becomes about 39 feet and 34 cm becomes about 13 inches.
-                    // N0 rounds and adds group separators.
-                    double inFeet = (Convert.ToInt32(integerPart))*3.28084;
+                    // Feet and inches come from the whole distance: the whole feet, then the whole
+                    // inches left over (0 to 11). For example, 12.34 m becomes 40 feet, 5 inches.
+                    // N0 adds group separators.
+                    double inFeet = Math.Floor(distanceBetweenTwoPoints * 3.28084);
 
                     string inFeet2 = string.Format("{0:N0}", inFeet);
-                   double inInches = (Convert.ToInt32(decimalPart)) * 0.393701;
+                   double inInches = Math.Floor((distanceBetweenTwoPoints * 3.28084 - inFeet) * 12);
 
                     string inInches2 = String.Format("{0:N0}", inInches);
                     MeasurementLabel.Content = $"Measurement {inFeet2.ToString()} Feet, {inInches2.ToString()} Inches";
@@ -626,13 +626,13 @@ namespace Drone_Mission_Factory
                             markerBeingMoved.Position = p;
 
                             // Points are matched to the marker by MarkerID. The replacement keeps
-                            // MarkerID and PolygonID so that later lookups, saving and deletion
-                            // still find it.
+                            // MarkerID, PolygonID and IsFirst so that later lookups, saving and
+                            // deletion still find it.
                             for (int k = 0; k < _SelectedOperatingArea.Points.Count; k++)
                             {
                                 if (_SelectedOperatingArea.Points[k].MarkerID.ToString() == markerBeingMoved.MarkerID.ToString())
                                 {
-                                    PointLatLng newp = new PointLatLng(p.Lat, p.Lng, "", "", "", false);
+                                    PointLatLng newp = new PointLatLng(p.Lat, p.Lng, "", "", "", _SelectedOperatingArea.Points[k].IsFirst);
                                     newp.MarkerID = markerBeingMoved.MarkerID.ToString();
                                     newp.PolygonID = _SelectedOperatingArea.PolygonID;
                                     _SelectedOperatingArea.Points[k] = newp;

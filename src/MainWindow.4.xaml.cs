@@ -335,7 +335,7 @@ public partial class MainWindow : Window
                 }
                 PointLatLng newPoint3 = sourcePolygon.Points[currentPointIndex];
 
-                newPoint3.PolygonID = newPolygonID;
+                newPoint3.PolygonID = sourcePolygon.PolygonID;
                 // The last point of the second run is the start corner again. It gets a new plain
                 // marker for the same reason.
                 if (i == wideGapCount)

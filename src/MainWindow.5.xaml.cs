@@ -61,7 +61,7 @@ namespace Drone_Mission_Factory
 				point1.Lng = localPoint.Lng;
 				point1.PolygonID = rectangularShape.PolygonID;
 				var coordinateCalculator = new CoordinateCalculator(6371); //Defines coordinates calculator as starting at a desired point.
-				(double newX1, double newY1) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "NE", 0.5);
+				(double newX1, double newY1) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "E", 0.5);
 				point2.Lat = newX1;
 				point2.Lng = newY1;
 				point2.PolygonID = rectangularShape.PolygonID;
@@ -69,11 +69,9 @@ namespace Drone_Mission_Factory
 				point3.Lat = newX2;
 				point3.Lng = newY2;
 				point3.PolygonID = rectangularShape.PolygonID;
-				(double newX3, double newY3) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "SE", 0.5);
+				(double newX3, double newY3) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "SE", 0.5 * Math.Sqrt(2));
 				point4.Lat = newX3;
 				point4.Lng = newY3;
-				point4.Lat = localPoint.Lat + 0.0005;
-				point4.Lng = localPoint.Lng + 0.0005;
 				point4.PolygonID = rectangularShape.PolygonID;
 
 				string marker1 = CreateMarker(point1, true, rectangularShape.PolygonID);
@@ -86,8 +84,8 @@ namespace Drone_Mission_Factory
 				point4.MarkerID = marker4;
 			
 
-				// The polygon joins points in list order, so the order 1, 2, 4, 3 decides the
-				// outline.
+				// The polygon joins points in list order: the click, 500 m east, the corner
+				// south-east of the click, and 500 m south.
 				rectangularShape.Points.Add(point1);
 				rectangularShape.Points.Add(point2);
 				rectangularShape.Points.Add(point4);
@@ -322,6 +320,7 @@ namespace Drone_Mission_Factory
 							_SelectedOperatingArea.Points = newSingleOperatingAreaPoints;
 							//Saving our KML file.
 							vm.SelectedMission.TotalPoints = "Points " + _SelectedOperatingArea.Points.Count;
+							vm.SelectedMission.SurfaceArea = createMeasurementString();
 							saveKML(getFullPathToKmlFileForPolygon(_SelectedOperatingArea.PolygonID), _SelectedOperatingArea.Points);
 
 							//Then, we work on our new operating area.
@@ -344,7 +343,7 @@ namespace Drone_Mission_Factory
 							for (int i = newOpAreaPM.Count - 1; i >= 0; i--)
 							{
 								string markerNine = CreateMarker(newOpAreaPM[i], false, newPolygon.PolygonID);
-								PointLatLng newPoint1 = new PointLatLng() { Lat = newOpAreaPM[i].Lat, Lng = newOpAreaPM[i].Lng, MarkerID = markerNine, PolygonID = _SelectedOperatingArea.PolygonID };
+								PointLatLng newPoint1 = new PointLatLng() { Lat = newOpAreaPM[i].Lat, Lng = newOpAreaPM[i].Lng, MarkerID = markerNine, PolygonID = newPolygon.PolygonID };
 								
 								newPolygon.Points.Add(newPoint1);
 							}
@@ -352,6 +351,7 @@ namespace Drone_Mission_Factory
 							// TotalPoints and SurfaceArea are left bare here. They are filled in
 							// below, once the new mission has been selected.
 							vm.Missions.Add(new MissionModel { FullPath = fullPathNewKMLFile, Name = convertedFileName, FileName = convertedFileName, DateModified = DateTime.Now.ToString("dd_HH-mm-ss"), PolygonID = newPolygon.PolygonID, TotalPoints = "Points " });
+							sliceProject.TotalMissions = "Missions " + vm.Missions.Count.ToString();
 							
 							mapView.RegenerateShape(_SelectedOperatingArea);
 
@@ -468,9 +468,11 @@ namespace Drone_Mission_Factory
 								{
 									mapView.RegenerateShape(_SelectedOperatingArea);
 								}
-								// The clicked point goes in at the closest point's index, which
-								// places it just before that point in the ring.
-								_SelectedOperatingArea.Points.Insert(indexOfCurrentClosest, generatedSpot);
+								// The clicked point goes between the two closest points, after the
+								// closest when the next closest follows it in the ring. Otherwise it
+								// goes in at the closest point's index, just before that point.
+								int insertIndex = indexOfNextClosest == (indexOfCurrentClosest + 1) % _SelectedOperatingArea.Points.Count ? indexOfCurrentClosest + 1 : indexOfCurrentClosest;
+								_SelectedOperatingArea.Points.Insert(insertIndex, generatedSpot);
 								//Update the KML file on disk.
 								saveKML(getFullPathToKmlFileForPolygon(_SelectedOperatingArea.PolygonID), _SelectedOperatingArea.Points);
 								//To fix the problem when we insert an extra marker, the area doesn't increase live, let's do it once again.

@@ -38,7 +38,7 @@ namespace Drone_Mission_Factory
 
             for (Int32 i = 0; i < mapView.Markers.Count; i++)
             {
-                if (mapView.Markers[i].GetType() == typeof(GMapPolygon))
+                if (mapView.Markers[i].GetType() == typeof(GMapPolygon) && GetPolygonFileName(((GMapPolygon)mapView.Markers[i]).PolygonID) != "")
                 {
                     GMapPolygon aPoly = (GMapPolygon)mapView.Markers[i];
                     
@@ -132,7 +132,7 @@ namespace Drone_Mission_Factory
 
             for (Int32 i = 0; i < mapView.Markers.Count; i++)
             {
-                if (mapView.Markers[i].GetType() == typeof(GMapPolygon))
+                if (mapView.Markers[i].GetType() == typeof(GMapPolygon) && GetPolygonFileName(((GMapPolygon)mapView.Markers[i]).PolygonID) != "")
                 {
                     GMapPolygon aPoly = (GMapPolygon)mapView.Markers[i];
 
@@ -602,10 +602,10 @@ namespace Drone_Mission_Factory
                 foreach (PointLatLng point in points)
                 {
                     // Degrees become metres at 111319.49 m per degree, the length of one degree on
-                    // the equator. The same scale is used for longitude at every latitude. The
-                    // scaled longitude goes into the Lat field and the scaled latitude into Lng,
-                    // so Lat acts as x and Lng as y below.
-                    PointLatLng meterPoint = new PointLatLng(point.Lng * 111319.49079327358, point.Lat * 111319.49079327358,"","","",false);
+                    // the equator; longitude is scaled further by the cosine of the point's
+                    // latitude. The scaled longitude goes into the Lat field and the scaled
+                    // latitude into Lng, so Lat acts as x and Lng as y below.
+                    PointLatLng meterPoint = new PointLatLng(point.Lng * 111319.49079327358 * Math.Cos(point.Lat * Math.PI / 180), point.Lat * 111319.49079327358,"","","",false);
                     pointsInMeters.Add(meterPoint);
                 }
                 // The first point is repeated at the end to close the ring, so the last edge back
@@ -615,7 +615,7 @@ namespace Drone_Mission_Factory
 
                 // This is the shoelace sum of (x2 - x1)(y2 + y1) / 2 over the edges. Math.Abs
                 // makes the result the same for either winding direction. Example: a square 0.001°
-                // on each side is about 111.3 m × 111.3 m ≈ 12,392 m².
+                // on each side on the equator is about 111.3 m × 111.3 m ≈ 12,392 m².
                 var Area = Math.Abs(pointsInMeters.Take(pointsInMeters.Count - 1).Select((p, i) => (pointsInMeters[i + 1].Lat - p.Lat) * (pointsInMeters[i + 1].Lng + p.Lng)).Sum() / 2);
 
                 return (double)Area;

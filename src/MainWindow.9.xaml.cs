@@ -94,22 +94,22 @@ namespace Drone_Mission_Factory
                         deltaLat = -distance / _radius;
                         break;
                     case "E": // East
-                        deltaLon = distance * Math.Cos(lat * Math.PI / 180) / _radius;
+                        deltaLon = distance / Math.Cos(lat * Math.PI / 180) / _radius;
                         break;
                     case "W": // West
-                        deltaLon = -distance * Math.Cos(lat * Math.PI / 180) / _radius;
+                        deltaLon = -distance / Math.Cos(lat * Math.PI / 180) / _radius;
                         break;
                     // Each diagonal splits the distance into equal parts of distance × √2/2 per
                     // axis. For example, 100 gives about 70.71 north and 70.71 east.
                     case "NE": // North-East
                         double northeastAngle = Math.PI / 4; // 45 degrees
                         deltaLat = distance * Math.Sin(northeastAngle) / _radius;
-                        deltaLon = distance * Math.Cos(northeastAngle) * Math.Cos(lat * Math.PI / 180) / _radius;
+                        deltaLon = distance * Math.Cos(northeastAngle) / Math.Cos(lat * Math.PI / 180) / _radius;
                         break;
                     case "NW": // North-West
                         double northwestAngle = Math.PI / 4; // 45 degrees
                         deltaLat = distance * Math.Sin(northwestAngle) / _radius;
-                        deltaLon = -distance * Math.Cos(northwestAngle) * Math.Cos(lat * Math.PI / 180) / _radius;
+                        deltaLon = -distance * Math.Cos(northwestAngle) / Math.Cos(lat * Math.PI / 180) / _radius;
                         break;
                     case "SE": // South-East
                         // At 135° the sine is positive and the cosine negative. The explicit minus
@@ -117,14 +117,14 @@ namespace Drone_Mission_Factory
                         // longitude change.
                         double southeastAngle = 3 * Math.PI / 4; // 135 degrees
                         deltaLat = -distance * Math.Sin(southeastAngle) / _radius;
-                        deltaLon = -distance * Math.Cos(southeastAngle) * Math.Cos(lat * Math.PI / 180) / _radius;
+                        deltaLon = -distance * Math.Cos(southeastAngle) / Math.Cos(lat * Math.PI / 180) / _radius;
                         break;
                     case "SW": // South-West
                         // At 225° both sine and cosine are already negative, so unlike SE no minus
                         // sign is added. Negating here would flip this case to north-east.
                         double southwestAngle = 5 * Math.PI / 4; // 225 degrees
                         deltaLat = distance * Math.Sin(southwestAngle) / _radius;
-                        deltaLon = distance * Math.Cos(southwestAngle) * Math.Cos(lat * Math.PI / 180) / _radius;
+                        deltaLon = distance * Math.Cos(southwestAngle) / Math.Cos(lat * Math.PI / 180) / _radius;
                         break;
                     // An empty string, padded text such as " N", or any other label like "NNE"
                     // lands here and throws ArgumentException.
