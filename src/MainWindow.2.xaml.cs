@@ -51,7 +51,7 @@ namespace Drone_Mission_Factory
                 // so, just save everything with the defaults
                 UpdateOrCreateIniValue("ProjectsFolder", appSettings.ProjectsFolder);
                 // These are the absolute paths built above, so later runs read full paths back and
-                // the else branch does no combining of its own.
+                // use them as they are.
                 UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath);
                 UpdateOrCreateIniValue("TemplateName", appSettings.TemplateName);
                 UpdateOrCreateIniValue("MissionPrefix", appSettings.MissionPrefix);
@@ -352,8 +352,9 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    // Unlike the first-run branch, the default written back here is not combined
-                    // with the app folder first.
+                    // As in the first-run branch, the default is combined with the app folder
+                    // before it is written back.
+                    appSettings.ProjectsFolder = Path.Combine(appSettings.AppFolder, appSettings.ProjectsFolder);
                     UpdateOrCreateIniValue("ProjectsFolder", appSettings.ProjectsFolder.ToString());
                 }
 
@@ -371,6 +372,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
+                    appSettings.TemplatesPath = Path.Combine(appSettings.AppFolder, appSettings.TemplatesPath);
                     UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath.ToString());
                 }
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -479,12 +480,13 @@ namespace Drone_Mission_Factory
                 for (int l = firstPointID; l < thePointsCount; l++)
                 {
                     // KML wants longitude before latitude, with altitude fixed at 0 and tuples
-                    // separated by spaces. A trailing space is left after the last tuple.
-                    coordinatesElement.Value += thePoints[l].Lng.ToString() + "," + thePoints[l].Lat.ToString() + ",0" + " ";
+                    // separated by spaces. Numbers take a dot for the decimals in any culture.
+                    // A trailing space is left after the last tuple.
+                    coordinatesElement.Value += thePoints[l].Lng.ToString(CultureInfo.InvariantCulture) + "," + thePoints[l].Lat.ToString(CultureInfo.InvariantCulture) + ",0" + " ";
                 }
                 for (int m = 0; m < firstPointID; m++)
                 {
-                    coordinatesElement.Value += thePoints[m].Lng.ToString() + "," + thePoints[m].Lat.ToString() + ",0" + " ";
+                    coordinatesElement.Value += thePoints[m].Lng.ToString(CultureInfo.InvariantCulture) + "," + thePoints[m].Lat.ToString(CultureInfo.InvariantCulture) + ",0" + " ";
                 }
                 
 

@@ -356,6 +356,8 @@ public partial class MainWindow : Window
             }
         }
 
+        // The end run comes first: the caller keeps it for the source polygon, whose ID its
+        // points carry, and gives the start run, carrying the new ID, to the new polygon.
         return (PolyEndPoints, PolyStartPoints);
     }
 

@@ -255,12 +255,14 @@ namespace Drone_Mission_Factory
             for (int i = 250; i > 25; i = i - 10)
             {
                 // This runs on the BackgroundWorker thread, so each width change is queued to the
-                // UI thread; the 10 ms sleep spaces the frames.
+                // UI thread; the 10 ms sleep spaces the frames. Each frame keeps its own width,
+                // since the queued action may run after i has moved on.
+                int width = i;
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     try
                     {
-                        DMF.ColumnDefinitions[1].Width = new GridLength(i);
+                        DMF.ColumnDefinitions[1].Width = new GridLength(width);
                     }
                     catch { }
                 }));
@@ -286,11 +288,12 @@ namespace Drone_Mission_Factory
             // Steps the width 0, 10, ... 240 before the final expanded width is set.
             for (int i = 0; i < 250; i = i + 10)
             {
+                int width = i;
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     try
                     {
-                        DMF.ColumnDefinitions[1].Width = new GridLength(i);
+                        DMF.ColumnDefinitions[1].Width = new GridLength(width);
                     }
                     catch { }
                 }));
@@ -314,11 +317,12 @@ namespace Drone_Mission_Factory
             // applied.
             for (int i = 250; i > 30; i = i - 10)
             {
+                int width = i;
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     try
                     {
-                        DMF.ColumnDefinitions[0].Width = new GridLength(i);
+                        DMF.ColumnDefinitions[0].Width = new GridLength(width);
                     }
                     catch { }
                 }));
@@ -342,11 +346,12 @@ namespace Drone_Mission_Factory
             // applied.
             for (int i = 30; i < 250; i = i + 10)
             {
+                int width = i;
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     try
                     {
-                        DMF.ColumnDefinitions[0].Width = new GridLength(i);
+                        DMF.ColumnDefinitions[0].Width = new GridLength(width);
                     }
                     catch { }
                 }));

@@ -223,6 +223,12 @@ namespace Drone_Mission_Factory
                     var pathFrom = Path.Combine(appSettings.ProjectsFolder, vm.SelectedProject.Name,aFromFileName);
                     var pathTo = Path.Combine(appSettings.ProjectsFolder, vm.SelectedProject.Name, aToFilename);
                     File.Move(pathFrom, pathTo);
+                    // The mission follows its file, so a final move that fails below leaves it
+                    // naming the file where it lies.
+                    for (Int32 i = 0; i < vm.Missions.Count; i++)
+                    {
+                        if (vm.Missions[i].PolygonID == aPolygonQuadrant.PolygonID) { vm.Missions[i].FileName = aToFilename; }
+                    }
                 }
             }
 
@@ -268,8 +274,8 @@ namespace Drone_Mission_Factory
                         aCurrentParticularQuadrantCount.QuadrantSerial = (Int32)FoundSerialNumber;
 
                         // A failing move is only traced, and the loop goes on with the remaining
-                        // missions. That mission's file stays under its temporary name, and its
-                        // mission entry is not updated.
+                        // missions. That mission's file stays under its temporary name, which its
+                        // mission entry keeps.
                         try
                         {
                             // With a prefix of "MSN", the second polygon in the SW quadrant is
@@ -644,6 +650,7 @@ namespace Drone_Mission_Factory
             filename = filename.Replace(">", "");
             filename = filename.Replace("|", "");
             filename = filename.Replace("?", "");
+            filename = filename.Replace("*", "");
             filename = filename.Replace("]", "");
             filename = filename.Replace("\"", "");
 
@@ -652,7 +659,7 @@ namespace Drone_Mission_Factory
 
         public static bool IsFilenameSafeNTFS(string fullPath, string filename)
         {
-            const string illegals = @"[\/:\<>|?]";
+            const string illegals = @"[\\/:\<>|?*]";
             // Quotes are stripped before the check, so they alone never make a name fail.
             filename = filename.Replace("\"", ""); //"unquote"
 

@@ -166,7 +166,7 @@ namespace Drone_Mission_Factory
             // Haversine formula to calculate the distance between two GPS coordinates
             public static double DistanceBetweenTwoGPSCoordinates(PointLatLng SourcePoint, PointLatLng DestinationPoint)
             {
-                const double R = 6376500; // Radius of the Earth in meters
+                const double R = 6371000; // Radius of the Earth in meters
 
                 double lat1 = SourcePoint.Lat * Math.PI / 180.0;
                 double lon1 = SourcePoint.Lng * Math.PI / 180.0;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Windows;
@@ -473,9 +474,10 @@ namespace Drone_Mission_Factory
                                         {
                                             // Each tuple is "longitude,latitude[,altitude]" as KML
                                             // defines it, so index 0 is longitude, 1 is latitude,
-                                            // and any altitude is dropped.
-                                            double longitude = Convert.ToDouble(latlngsubarray[0]);
-                                            double latitude = Convert.ToDouble(latlngsubarray[1]);
+                                            // and any altitude is dropped. The numbers take a
+                                            // dot for the decimals in any culture.
+                                            double longitude = Convert.ToDouble(latlngsubarray[0], CultureInfo.InvariantCulture);
+                                            double latitude = Convert.ToDouble(latlngsubarray[1], CultureInfo.InvariantCulture);
                                             PointLatLng pointLatLng = new PointLatLng(latitude, longitude);
                                             // Only the first parsed point is flagged IsFirst, and
                                             // that flag is passed on to CreateMarker.
@@ -485,10 +487,6 @@ namespace Drone_Mission_Factory
                                             IsFirstPointLatLng = false;
                                         }
                                     }
-                                }
-                                else
-                                {
-                                    xmlReader.Read();
                                 }
                             }
                         }
@@ -690,8 +688,9 @@ namespace Drone_Mission_Factory
                 // Read the INI file contents
                 string iniContent = System.IO.File.ReadAllText(iniFilePath);
 
-                // Find and replace the line with the existing value
-                string pattern = @"(?<key>" + Regex.Escape(valueName) + @")=(?<value>.*)";
+                // Find and replace the line with the existing value. The key must start its line,
+                // so a key that ends another key's name matches only its own lines.
+                string pattern = @"(?m)^(?<key>" + Regex.Escape(valueName) + @")=(?<value>.*)";
                 Match match = Regex.Match(iniContent, pattern);
 
                 if (match.Success)
