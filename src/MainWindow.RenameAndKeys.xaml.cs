@@ -25,16 +25,15 @@ namespace Drone_Mission_Factory
     {   
         private void RenameProjectMissionFiles()
         {
-            #region FIND BOUNDARY EXTEREMES
+            #region FIND BOUNDARY EXTREMES
 
-            // Despite its name, minLong ends up holding the northernmost latitude, since it starts
-            // at -1000 and keeps the largest Lat seen. maxLong holds the westernmost longitude,
-            // maxLat the easternmost, and minLat the southernmost. The ±1000 starting values lie
+            // northLat keeps the largest latitude seen and southLat the smallest; westLng keeps
+            // the smallest longitude and eastLng the largest. The ±1000 starting values lie
             // outside any valid coordinate, so the first point always replaces them.
-            double maxLong = 1000;
-            double minLong = -1000;
-            double maxLat = -1000;
-            double minLat = 1000;
+            double westLng = 1000;
+            double northLat = -1000;
+            double eastLng = -1000;
+            double southLat = 1000;
 
             for (Int32 i = 0; i < mapView.Markers.Count; i++)
             {
@@ -44,44 +43,44 @@ namespace Drone_Mission_Factory
                     
                     for (Int32 m = 0; m < aPoly.Points.Count; m++)
                     {                       
-                        if (aPoly.Points[m].Lat > minLong) { minLong = aPoly.Points[m].Lat; }
-                        if (aPoly.Points[m].Lat < minLat) { minLat = aPoly.Points[m].Lat; }
+                        if (aPoly.Points[m].Lat > northLat) { northLat = aPoly.Points[m].Lat; }
+                        if (aPoly.Points[m].Lat < southLat) { southLat = aPoly.Points[m].Lat; }
                         
-                        if (aPoly.Points[m].Lng < maxLong) { maxLong = aPoly.Points[m].Lng; }
-                        if (aPoly.Points[m].Lng > maxLat) { maxLat = aPoly.Points[m].Lng; }
+                        if (aPoly.Points[m].Lng < westLng) { westLng = aPoly.Points[m].Lng; }
+                        if (aPoly.Points[m].Lng > eastLng) { eastLng = aPoly.Points[m].Lng; }
                     }
                 }
             }
 
-            double latmid = (minLong + minLat) / 2;
+            double latmid = (northLat + southLat) / 2;
 
-            double lngDifference = maxLong - maxLat;
+            double lngDifference = westLng - eastLng;
 
 
 
             // lngDifference is west minus east, so it is negative, and adding half of it to the
             // east edge gives the middle. With a west edge of 10 and an east edge of 12: 12 + (-2
             // / 2) = 11.
-            double longmid = (maxLat + lngDifference / 2);
+            double longmid = (eastLng + lngDifference / 2);
 
 
-            double WEST_MAX = maxLong;
+            double WEST_MAX = westLng;
             double WEST_MIN = longmid;
 
 
-            double NORTH_MAX = minLong;
+            double NORTH_MAX = northLat;
             double NORTH_MIN = latmid;
 
-            double EAST_MAX = maxLat;
+            double EAST_MAX = eastLng;
             double EAST_MIN = longmid;
 
-            double SOUTH_MAX = minLat;
+            double SOUTH_MAX = southLat;
             double SOUTH_MIN = latmid;
 
-            List<PointLatLng> LocoSW = new List<PointLatLng>();
-            List<PointLatLng> LocoSE = new List<PointLatLng>();
-            List<PointLatLng> LocoNW = new List<PointLatLng>();
-            List<PointLatLng> LocoNE = new List<PointLatLng>();
+            List<PointLatLng> quadrantSW = new List<PointLatLng>();
+            List<PointLatLng> quadrantSE = new List<PointLatLng>();
+            List<PointLatLng> quadrantNW = new List<PointLatLng>();
+            List<PointLatLng> quadrantNE = new List<PointLatLng>();
 
             // Each quadrant is the rectangle between one pair of outer edges and the two mid
             // lines. Its corners are added in order around the outline, so the list never crosses
@@ -91,40 +90,40 @@ namespace Drone_Mission_Factory
             PointLatLng aWallPoint3 = new PointLatLng(NORTH_MIN, WEST_MAX);
             PointLatLng aWallPoint4 = new PointLatLng(NORTH_MIN, WEST_MIN);
 
-            LocoNW.Add(aWallPoint1);
-            LocoNW.Add(aWallPoint2);
-            LocoNW.Add(aWallPoint4);
-            LocoNW.Add(aWallPoint3);
+            quadrantNW.Add(aWallPoint1);
+            quadrantNW.Add(aWallPoint2);
+            quadrantNW.Add(aWallPoint4);
+            quadrantNW.Add(aWallPoint3);
 
             PointLatLng aWallPoint5 = new PointLatLng(SOUTH_MIN, WEST_MAX);
             PointLatLng aWallPoint6 = new PointLatLng(SOUTH_MAX, WEST_MAX);
             PointLatLng aWallPoint7 = new PointLatLng(SOUTH_MIN, WEST_MIN);
             PointLatLng aWallPoint8 = new PointLatLng(SOUTH_MAX, WEST_MIN);
 
-            LocoSW.Add(aWallPoint5);
-            LocoSW.Add(aWallPoint7);
-            LocoSW.Add(aWallPoint8);
-            LocoSW.Add(aWallPoint6);
+            quadrantSW.Add(aWallPoint5);
+            quadrantSW.Add(aWallPoint7);
+            quadrantSW.Add(aWallPoint8);
+            quadrantSW.Add(aWallPoint6);
 
             PointLatLng aWallPoint9 = new PointLatLng(NORTH_MAX, EAST_MIN);
             PointLatLng aWallPoint10 = new PointLatLng(NORTH_MAX, EAST_MAX);
             PointLatLng aWallPoint11 = new PointLatLng(NORTH_MIN, EAST_MIN);
             PointLatLng aWallPoint12 = new PointLatLng(NORTH_MIN, EAST_MAX);
 
-            LocoNE.Add(aWallPoint9);
-            LocoNE.Add(aWallPoint10);
-            LocoNE.Add(aWallPoint12);
-            LocoNE.Add(aWallPoint11);
+            quadrantNE.Add(aWallPoint9);
+            quadrantNE.Add(aWallPoint10);
+            quadrantNE.Add(aWallPoint12);
+            quadrantNE.Add(aWallPoint11);
 
             PointLatLng aWallPoint13 = new PointLatLng(SOUTH_MIN, EAST_MIN);
             PointLatLng aWallPoint14 = new PointLatLng(SOUTH_MIN, EAST_MAX);
             PointLatLng aWallPoint15 = new PointLatLng(SOUTH_MAX, EAST_MIN);
             PointLatLng aWallPoint16 = new PointLatLng(SOUTH_MAX, EAST_MAX);
 
-            LocoSE.Add(aWallPoint13);
-            LocoSE.Add(aWallPoint14);
-            LocoSE.Add(aWallPoint16);
-            LocoSE.Add(aWallPoint15);
+            quadrantSE.Add(aWallPoint13);
+            quadrantSE.Add(aWallPoint14);
+            quadrantSE.Add(aWallPoint16);
+            quadrantSE.Add(aWallPoint15);
 
             #endregion
 
@@ -144,7 +143,7 @@ namespace Drone_Mission_Factory
                  // The four tests are independent, not else-if, so one average point can be
                  // recorded under every quadrant that accepts it. A polygon that no test accepts
                  // is only traced, and its file keeps its current name.
-                 if (isInsidePolygon2(aPolyAveragePoint, LocoNE))
+                 if (isInsidePolygon2(aPolyAveragePoint, quadrantNE))
                  {
                     QuadrantData aQuadData = new QuadrantData(aPoly.PolygonID, "NE");
                         aQuadrantDataList.Add(aQuadData);
@@ -152,14 +151,14 @@ namespace Drone_Mission_Factory
                  }
 
 
-                 if (IsPointInsidePolygon(aPolyAveragePoint, LocoNW))
+                 if (IsPointInsidePolygon(aPolyAveragePoint, quadrantNW))
                  {
                     QuadrantData aQuadData = new QuadrantData(aPoly.PolygonID, "NW");
                         aQuadrantDataList.Add(aQuadData);
                         wasPolyQuadrantIDFound = true;
                  }
 
-                 if (isInsidePolygon2(aPolyAveragePoint, LocoSE))
+                 if (isInsidePolygon2(aPolyAveragePoint, quadrantSE))
                  {
 
                     QuadrantData aQuadData = new QuadrantData(aPoly.PolygonID, "SE");
@@ -168,7 +167,7 @@ namespace Drone_Mission_Factory
                  }
 
 
-                 if (isInsidePolygon2(aPolyAveragePoint, LocoSW))
+                 if (isInsidePolygon2(aPolyAveragePoint, quadrantSW))
                  {
                     QuadrantData aQuadData = new QuadrantData(aPoly.PolygonID, "SW");
                         aQuadrantDataList.Add(aQuadData);
@@ -187,7 +186,7 @@ namespace Drone_Mission_Factory
 
             #region COUNT QUADRANTS
 
-            // 1. Count the number of in "Quadrant"
+            // Count the polygons in each quadrant.
             var quadrantCounts = aQuadrantDataList
                 .GroupBy(data => data.Quadrant)
                 .Select(group => new { Quadrant = group.Key, Count = group.Count() })
@@ -283,10 +282,10 @@ namespace Drone_Mission_Factory
                             var newFileName = appSettings.MissionPrefix + "-" + anItem.Quadrant.ToString() + "-" + FoundSerialNumber + ".kml";
 
                             List<FileNameFromFilenameTo> aFileNameFromFilenameToListSubset2 = FileNameFromFilenameToList.Where(q => q.PolygonID == anItem.PolygonID).ToList();
-                            string aConvenientFileName = aFileNameFromFilenameToListSubset2[0].ToFileName;
+                            string temporaryFileName = aFileNameFromFilenameToListSubset2[0].ToFileName;
 
                             var vm = (MainViewModel)DataContext;
-                            var pathFrom = Path.Combine(appSettings.ProjectsFolder, vm.SelectedProject.Name, aConvenientFileName);
+                            var pathFrom = Path.Combine(appSettings.ProjectsFolder, vm.SelectedProject.Name, temporaryFileName);
                             var pathTo = Path.Combine(appSettings.ProjectsFolder, vm.SelectedProject.Name, newFileName);
                             File.Move(pathFrom, pathTo);
 
@@ -540,8 +539,15 @@ namespace Drone_Mission_Factory
                 PointLatLng thePointHit = _SelectedOperatingArea.Points[SelectedPointIndex];
 
 
-                var AvgAndMidPointBefore = LocationHelper.CalculateIntermediatePoint(thePointHit.Lat, thePointHit.Lng, thePointAfter.Lat, thePointAfter.Lng, 2);
-                var AvgAndMidPointAfter = LocationHelper.CalculateIntermediatePoint(thePointHit.Lat, thePointHit.Lng, thePointBefore.Lat, thePointBefore.Lng, 2);
+                var AvgAndMidPointAfter = LocationHelper.CalculateIntermediatePoint(thePointHit.Lat, thePointHit.Lng, thePointAfter.Lat, thePointAfter.Lng, 2);
+                var AvgAndMidPointBefore = LocationHelper.CalculateIntermediatePoint(thePointHit.Lat, thePointHit.Lng, thePointBefore.Lat, thePointBefore.Lng, 2);
+
+
+                PointLatLng theMidpointAfter = new PointLatLng()
+                {
+                    Lat = AvgAndMidPointAfter.Item1,
+                    Lng = AvgAndMidPointAfter.Item2
+                };
 
 
                 PointLatLng theMidpointBefore = new PointLatLng()
@@ -551,29 +557,22 @@ namespace Drone_Mission_Factory
                 };
 
 
-                PointLatLng theMidberpointAfter = new PointLatLng()
-                {
-                    Lat = AvgAndMidPointAfter.Item1,
-                    Lng = AvgAndMidPointAfter.Item2
-                };
-
-
                 // Markers are created first so that their IDs can be stored on the new points.
                 // Later selection matches a point to its marker by MarkerID.
-                string theMarkerID1 = CreateMarker(theMidpointBefore, false, _SelectedOperatingArea.PolygonID);
-                string theMarkerID2 = CreateMarker(theMidberpointAfter, false, _SelectedOperatingArea.PolygonID);
-                theMidpointBefore.MarkerID = theMarkerID1;
-                theMidberpointAfter.MarkerID = theMarkerID2;
+                string theMarkerID1 = CreateMarker(theMidpointAfter, false, _SelectedOperatingArea.PolygonID);
+                string theMarkerID2 = CreateMarker(theMidpointBefore, false, _SelectedOperatingArea.PolygonID);
+                theMidpointAfter.MarkerID = theMarkerID1;
+                theMidpointBefore.MarkerID = theMarkerID2;
+                theMidpointAfter.PolygonID = _SelectedOperatingArea.PolygonID;
                 theMidpointBefore.PolygonID = _SelectedOperatingArea.PolygonID;
-                theMidberpointAfter.PolygonID = _SelectedOperatingArea.PolygonID;
 
 
                 // Inserting at SelectedPointIndex pushes the selected point to SelectedPointIndex
                 // + 1, so the second insert at + 2 lands just after it. For points A,B,C with B
                 // selected, the result is A,X,B,Y,C: X is built toward the point before and Y
                 // toward the point after.
-                _SelectedOperatingArea.Points.Insert(SelectedPointIndex, theMidberpointAfter);
-                _SelectedOperatingArea.Points.Insert((SelectedPointIndex + 2), theMidpointBefore);
+                _SelectedOperatingArea.Points.Insert(SelectedPointIndex, theMidpointBefore);
+                _SelectedOperatingArea.Points.Insert((SelectedPointIndex + 2), theMidpointAfter);
 
                 // The drawn shape is rebuilt from the changed point list.
                 mapView.RegenerateShape(_SelectedOperatingArea);
