@@ -168,8 +168,8 @@ namespace Drone_Mission_Factory
 								// index 1, the result is [A,p0,p1,p2,B].
 								for (int i = listOfPoints.Count - 1; i >= 0; i--)
 								{
-									string markerSeven = CreateMarker(listOfPoints[i], false, _SelectedOperatingArea.PolygonID);
-									PointLatLng newPoint1 = new PointLatLng() { Lat = listOfPoints[i].Lat, Lng = listOfPoints[i].Lng, MarkerID = markerSeven, PolygonID = _SelectedOperatingArea.PolygonID };
+									string markerID = CreateMarker(listOfPoints[i], false, _SelectedOperatingArea.PolygonID);
+									PointLatLng newPoint1 = new PointLatLng() { Lat = listOfPoints[i].Lat, Lng = listOfPoints[i].Lng, MarkerID = markerID, PolygonID = _SelectedOperatingArea.PolygonID };
 									_SelectedOperatingArea.Points.Insert(insertBefore, newPoint1);
 								}
 							}
@@ -180,8 +180,8 @@ namespace Drone_Mission_Factory
 								// C towards B, the result is [A,B,p1,p0,C], so p0 stays next to C.
 								for (int i = 0; i < listOfPoints.Count; i++)
 								{
-									string markerEight = CreateMarker(listOfPoints[i], false, _SelectedOperatingArea.PolygonID);
-									PointLatLng newPoint1 = new PointLatLng() { Lat = listOfPoints[i].Lat, Lng = listOfPoints[i].Lng, MarkerID = markerEight, PolygonID = _SelectedOperatingArea.PolygonID };
+									string markerID = CreateMarker(listOfPoints[i], false, _SelectedOperatingArea.PolygonID);
+									PointLatLng newPoint1 = new PointLatLng() { Lat = listOfPoints[i].Lat, Lng = listOfPoints[i].Lng, MarkerID = markerID, PolygonID = _SelectedOperatingArea.PolygonID };
 									_SelectedOperatingArea.Points.Insert(insertAfter, newPoint1);
 								}
 							}
@@ -309,12 +309,12 @@ namespace Drone_Mission_Factory
 							_SelectedOperatingArea.Points.Clear();
 							//Then, since we are generating a new file from our temporary list, we need to intialize our start and end markers
 							//and instantiate them.
-							var newNewSingleOpAPoints = LocationHelper.FindPointsAlongLine(newSingleOperatingAreaPoints[newSingleOperatingAreaPoints.Count - 1], newSingleOperatingAreaPoints[0], appSettings.PolygonSliceIntermediateMarkerDistance);
-							foreach(PointLatLng markersToAdd in newNewSingleOpAPoints)
+							var keptCutEdgePoints = LocationHelper.FindPointsAlongLine(newSingleOperatingAreaPoints[newSingleOperatingAreaPoints.Count - 1], newSingleOperatingAreaPoints[0], appSettings.PolygonSliceIntermediateMarkerDistance);
+							foreach(PointLatLng pointToAdd in keptCutEdgePoints)
 							{
-								string p1 = CreateMarker(markersToAdd, false, _SelectedOperatingArea.PolygonID);
-								PointLatLng pLL1 = new PointLatLng() { Lat = markersToAdd.Lat, Lng = markersToAdd.Lng, MarkerID = p1, PolygonID = _SelectedOperatingArea.PolygonID };
-								newSingleOperatingAreaPoints.Add(pLL1);
+								string markerID = CreateMarker(pointToAdd, false, _SelectedOperatingArea.PolygonID);
+								PointLatLng newPoint1 = new PointLatLng() { Lat = pointToAdd.Lat, Lng = pointToAdd.Lng, MarkerID = markerID, PolygonID = _SelectedOperatingArea.PolygonID };
+								newSingleOperatingAreaPoints.Add(newPoint1);
 							}
 							//Then we set the points of our smaller operating area to our remaining points.
 							_SelectedOperatingArea.Points = newSingleOperatingAreaPoints;
@@ -336,14 +336,14 @@ namespace Drone_Mission_Factory
 							// filled by saveKML.
 							System.IO.File.Copy(System.IO.Path.Combine(appSettings.TemplatesPath, appSettings.TemplateName), fullPathNewKMLFile, true);
 							newPolygon.Points = newSliceOperatingAreaPoints;
-							var newOpAreaPM = LocationHelper.FindPointsAlongLine(newPolygon.Points[0], newPolygon.Points[newPolygon.Points.Count - 1], appSettings.PolygonSliceIntermediateMarkerDistance);
-							// Walking newOpAreaPM backwards appends points running from the last
+							var newCutEdgePoints = LocationHelper.FindPointsAlongLine(newPolygon.Points[0], newPolygon.Points[newPolygon.Points.Count - 1], appSettings.PolygonSliceIntermediateMarkerDistance);
+							// Walking newCutEdgePoints backwards appends points running from the last
 							// slice point back to the first, which fills in the cut edge of the
 							// new area.
-							for (int i = newOpAreaPM.Count - 1; i >= 0; i--)
+							for (int i = newCutEdgePoints.Count - 1; i >= 0; i--)
 							{
-								string markerNine = CreateMarker(newOpAreaPM[i], false, newPolygon.PolygonID);
-								PointLatLng newPoint1 = new PointLatLng() { Lat = newOpAreaPM[i].Lat, Lng = newOpAreaPM[i].Lng, MarkerID = markerNine, PolygonID = newPolygon.PolygonID };
+								string markerID = CreateMarker(newCutEdgePoints[i], false, newPolygon.PolygonID);
+								PointLatLng newPoint1 = new PointLatLng() { Lat = newCutEdgePoints[i].Lat, Lng = newCutEdgePoints[i].Lng, MarkerID = markerID, PolygonID = newPolygon.PolygonID };
 								
 								newPolygon.Points.Add(newPoint1);
 							}
@@ -383,14 +383,14 @@ namespace Drone_Mission_Factory
 				if (e.LeftButton == MouseButtonState.Pressed)
 				{
 					ObservableCollection<GMapMarker> overlappingMarkers = mapView.Markers;
-					GMapMarker longRangeCheck = isOverMarker();
+					GMapMarker markerUnderMouse = isOverMarker();
 					// Only markers of the selected area can be dragged. A click on another area's
 					// marker does nothing here.
-					if (longRangeCheck != null && _SelectedOperatingArea != null && ( _SelectedOperatingArea.PolygonID == longRangeCheck.PolygonID))
+					if (markerUnderMouse != null && _SelectedOperatingArea != null && ( _SelectedOperatingArea.PolygonID == markerUnderMouse.PolygonID))
 					{
 						isMarkerBeingMoved = true;
-						markerBeingMoved = longRangeCheck;
-						GenerateMarkerEllipse(longRangeCheck);
+						markerBeingMoved = markerUnderMouse;
+						GenerateMarkerEllipse(markerUnderMouse);
 						markerSelected = true;
 					}
 
@@ -461,9 +461,9 @@ namespace Drone_Mission_Factory
 								}
 
 								//Make a new marker at CLICKED LOCATION (newlat lng);
-								string newGas = CreateMarker(localPoint, false, _SelectedOperatingArea.PolygonID);
+								string newMarkerID = CreateMarker(localPoint, false, _SelectedOperatingArea.PolygonID);
 								localPoint.PolygonID = _SelectedOperatingArea.PolygonID;
-								var generatedSpot = new PointLatLng(newlat, newlng, "", "", "", false) { MarkerID = newGas, PolygonID = _SelectedOperatingArea.PolygonID };
+								var generatedSpot = new PointLatLng(newlat, newlng, "", "", "", false) { MarkerID = newMarkerID, PolygonID = _SelectedOperatingArea.PolygonID };
 								if(Keyboard.Modifiers.ToString() != "Ctrl")
 								{
 									mapView.RegenerateShape(_SelectedOperatingArea);
@@ -504,8 +504,8 @@ namespace Drone_Mission_Factory
 						{
 							_SelectedOperatingArea = (GMapPolygon)m;
 							// If no mission has this PolygonID, SelectedMission becomes null.
-							var whatOp = vm.Missions.FirstOrDefault(p => p.PolygonID == _SelectedOperatingArea.PolygonID);
-							vm.SelectedMission = whatOp;
+							var polygonMission = vm.Missions.FirstOrDefault(p => p.PolygonID == _SelectedOperatingArea.PolygonID);
+							vm.SelectedMission = polygonMission;
 							highlightOperatingArea(_SelectedOperatingArea);
 							Trace.WriteLine("PolygonID: " + _SelectedOperatingArea.PolygonID);
 							_CurrentOperatingMode = "Edit";
