@@ -48,32 +48,32 @@ namespace Drone_Mission_Factory
                         // Checked again because the modal dialog ran in between.
                         if (_SelectedOperatingArea != null)
                         {
-                            ObservableCollection<GMapMarker> selectedMarkers = mapView.Markers;
+                            ObservableCollection<GMapMarker> mapMarkers = mapView.Markers;
                             // Markers are collected here and removed after the loop, because
                             // removing from an ObservableCollection while enumerating it throws
                             // InvalidOperationException.
                             List<GMapMarker> MarkersToRemove = new List<GMapMarker>();
-                            foreach (GMapMarker existingPolygon in selectedMarkers)
+                            foreach (GMapMarker marker in mapMarkers)
                             {
                                 // These are exact type comparisons, so types derived from
                                 // GMapMarker other than GMapPolygon are not collected.
-                                if (existingPolygon.GetType() == typeof(GMapMarker))
+                                if (marker.GetType() == typeof(GMapMarker))
                                 {
-                                    if (existingPolygon.PolygonID != null)
+                                    if (marker.PolygonID != null)
                                     {
-                                        if (existingPolygon.PolygonID == _SelectedOperatingArea.PolygonID)
+                                        if (marker.PolygonID == _SelectedOperatingArea.PolygonID)
                                         {
-                                            MarkersToRemove.Add(existingPolygon);
+                                            MarkersToRemove.Add(marker);
                                         }
                                     }
                                 }
-                                if (existingPolygon.GetType() == typeof(GMapPolygon))
+                                if (marker.GetType() == typeof(GMapPolygon))
                                 {
-                                    if (existingPolygon.PolygonID != null)
+                                    if (marker.PolygonID != null)
                                     {
-                                        if (existingPolygon.PolygonID == _SelectedOperatingArea.PolygonID)
+                                        if (marker.PolygonID == _SelectedOperatingArea.PolygonID)
                                         {
-                                            MarkersToRemove.Add(existingPolygon);
+                                            MarkersToRemove.Add(marker);
                                         }
                                     }
                                 }
@@ -117,9 +117,9 @@ namespace Drone_Mission_Factory
                                 // "Missions 3".
                                 mainViewModel.SelectedProject.TotalMissions = "Missions " + mainViewModel.Missions.Count;
                             }
-                            foreach (GMapMarker existingPolygon in MarkersToRemove)
+                            foreach (GMapMarker marker in MarkersToRemove)
                             {
-                                selectedMarkers.Remove(existingPolygon);
+                                mapMarkers.Remove(marker);
                             }
                             _SelectedOperatingArea = null;
                             this._CurrentOperatingMode = "Select";
@@ -439,11 +439,11 @@ namespace Drone_Mission_Factory
         {
             MainViewModel mainViewModel = (MainViewModel)DataContext;
             {
-                foreach (MissionModel order in mainViewModel.Missions)
+                foreach (MissionModel mission in mainViewModel.Missions)
                 {
-                    if (order.PolygonID == _polygonID)
+                    if (mission.PolygonID == _polygonID)
                     {
-                        return order.FileName;
+                        return mission.FileName;
                     }
                 }
             }
@@ -460,10 +460,10 @@ namespace Drone_Mission_Factory
             if (thePoints != null && thePoints.Count > 0)
             {
                 double _Lat = 0, _Lng = 0;
-                foreach (PointLatLng points in thePoints)
+                foreach (PointLatLng point in thePoints)
                 {
-                    _Lat = _Lat + points.Lat;
-                    _Lng = _Lng + points.Lng;
+                    _Lat = _Lat + point.Lat;
+                    _Lng = _Lng + point.Lng;
                 }
                 _Lat = _Lat / thePoints.Count;
                 _Lng = _Lng / thePoints.Count;
@@ -493,9 +493,9 @@ namespace Drone_Mission_Factory
         {
             MainViewModel mainViewModel = (MainViewModel)DataContext;
             bool missionOrProjectIsInEditMode = false;
-            foreach (MissionModel order in mainViewModel.Missions)
+            foreach (MissionModel mission in mainViewModel.Missions)
             {
-                if (order.IsTextEditActive == true)
+                if (mission.IsTextEditActive == true)
                 {
                     missionOrProjectIsInEditMode = true;
                     break;
