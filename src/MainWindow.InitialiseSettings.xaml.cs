@@ -376,12 +376,12 @@ namespace Drone_Mission_Factory
                     UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath.ToString());
                 }
 
-                var TemplatesName = ReadIniValue("TemplateName");
-                if (TemplatesName != "")
+                var TemplateName = ReadIniValue("TemplateName");
+                if (TemplateName != "")
                 {
                     try
                     {
-                        appSettings.TemplateName = TemplatesName;
+                        appSettings.TemplateName = TemplateName;
                     }
                     catch
                     {
@@ -687,54 +687,54 @@ namespace Drone_Mission_Factory
 
                 }
 
-                int ICtr = 0;
+                int itemCounter = 0;
                 foreach (ComboBoxItem item in measuringSystemDropdown.Items)
                 {
-                    // ICtr advances in step with the foreach, so Items[ICtr] is the same element
-                    // as item.
-                    if (((ComboBoxItem)measuringSystemDropdown.Items[ICtr]).Content.ToString().Trim() == appSettings.MeasuringSystem)
+                    // itemCounter advances in step with the foreach, so Items[itemCounter] is the
+                    // same element as item.
+                    if (((ComboBoxItem)measuringSystemDropdown.Items[itemCounter]).Content.ToString().Trim() == appSettings.MeasuringSystem)
                     {
                         measuringSystemDropdown.SelectedItem = item;
                         break;
                     }
-                    ICtr++;
+                    itemCounter++;
                 }
             }
 
             // setup the dropdown & indicate current setting
-            System.Windows.Controls.ComboBox mapProvidernDropdown = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsMapProvider");
+            System.Windows.Controls.ComboBox mapProviderDropdown = (System.Windows.Controls.ComboBox)this.FindName("DMFSettingsMapProvider");
             // Only these texts can be preselected. The stored MapProvider is compared exactly,
             // including case and spacing.
             List<string> mapProviders = new List<string>() { "Bing Hybrid", "Google Hybrid", "OpenStreet"};
 
-            if (mapProvidernDropdown != null)
+            if (mapProviderDropdown != null)
             {
                 // Add the items to the ComboBox
-                foreach (string system in mapProviders)
+                foreach (string provider in mapProviders)
                 {
                     ComboBoxItem item = new ComboBoxItem();
-                    item.Content = system;
-                    mapProvidernDropdown.Items.Add(item);
+                    item.Content = provider;
+                    mapProviderDropdown.Items.Add(item);
                 }
 
-                int ICtr = 0;
+                int itemCounter = 0;
                 // Set the SelectedItem property based on input string
-                foreach (ComboBoxItem item in mapProvidernDropdown.Items)
+                foreach (ComboBoxItem item in mapProviderDropdown.Items)
                 {
-                    if (((ComboBoxItem)mapProvidernDropdown.Items[ICtr]).Content.ToString().Trim() == appSettings.MapProvider)
+                    if (((ComboBoxItem)mapProviderDropdown.Items[itemCounter]).Content.ToString().Trim() == appSettings.MapProvider)
                     {
-                        mapProvidernDropdown.SelectedItem = item;
+                        mapProviderDropdown.SelectedItem = item;
                         break;
                     }
-                    ICtr++;
+                    itemCounter++;
                 }
 
             }
 
             // setup the checkbox and indicate current setting
 
-            System.Windows.Controls.CheckBox sCheckbox = (System.Windows.Controls.CheckBox)this.FindName("DMFSettingsSnapToMissionOnSelect");
-            sCheckbox.IsChecked = appSettings.SnapMapToMissionOnSelect;
+            System.Windows.Controls.CheckBox snapCheckbox = (System.Windows.Controls.CheckBox)this.FindName("DMFSettingsSnapToMissionOnSelect");
+            snapCheckbox.IsChecked = appSettings.SnapMapToMissionOnSelect;
 
             // setup FINAL settings
             if (appSettings.ShowCentreCrossHair)
