@@ -555,11 +555,11 @@ namespace Drone_Mission_Factory
                 int integerPart = (int)Math.Floor(distanceBetweenTwoPoints);
                 // Extract the decimal part
                 int decimalPart = (int) Math.Round((distanceBetweenTwoPoints - integerPart) * 100);
-                string integerPart2 = string.Format("{0:N0}", integerPart);
+                string integerPartText = string.Format("{0:N0}", integerPart);
 
                 if (appSettings.MeasuringSystem == "Metric")
                 {
-                    MeasurementLabel.Content = $"Measurement {integerPart2} Metres, {decimalPart} Centimetres";
+                    MeasurementLabel.Content = $"Measurement {integerPartText} Metres, {decimalPart} Centimetres";
                 }else if (appSettings.MeasuringSystem == "Imperial")
                 {
 
@@ -568,11 +568,11 @@ namespace Drone_Mission_Factory
                     // N0 adds group separators.
                     double inFeet = Math.Floor(distanceBetweenTwoPoints * 3.28084);
 
-                    string inFeet2 = string.Format("{0:N0}", inFeet);
+                    string inFeetText = string.Format("{0:N0}", inFeet);
                    double inInches = Math.Floor((distanceBetweenTwoPoints * 3.28084 - inFeet) * 12);
 
-                    string inInches2 = String.Format("{0:N0}", inInches);
-                    MeasurementLabel.Content = $"Measurement {inFeet2.ToString()} Feet, {inInches2.ToString()} Inches";
+                    string inInchesText = String.Format("{0:N0}", inInches);
+                    MeasurementLabel.Content = $"Measurement {inFeetText} Feet, {inInchesText} Inches";
 
                 }
 

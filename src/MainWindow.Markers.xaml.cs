@@ -183,7 +183,7 @@ public partial class MainWindow : Window
 
     private string CreateMarker(PointLatLng PLatLon, bool isFirst, string sourcePolygonID)
     {
-        GMapMarker greenMarker = new GMapMarker(PLatLon)
+        GMapMarker newMarker = new GMapMarker(PLatLon)
         {
             Shape = new Ellipse
             {
@@ -194,38 +194,38 @@ public partial class MainWindow : Window
                 Fill = Brushes.Red,
             },
         };
-        int p1 = (int)((Ellipse)greenMarker.Shape).Width;
-        int p2 = (int)((Ellipse)greenMarker.Shape).Height;
+        int markerWidth = (int)((Ellipse)newMarker.Shape).Width;
+        int markerHeight = (int)((Ellipse)newMarker.Shape).Height;
         // A negative half-size offset centres the ellipse on the point. Example: 12 by 12 gives
         // (-6,-6).
-        greenMarker.Offset = new Point(-p1 / 2, -p2 / 2);
+        newMarker.Offset = new Point(-markerWidth / 2, -markerHeight / 2);
 
         if (isFirst)
         {
             var markerColour = (Color)
                 ColorConverter.ConvertFromString(appSettings.SelectedFirstMarkerColour);
 
-            ((Ellipse)greenMarker.Shape).Fill = new SolidColorBrush(markerColour);
-            ((Ellipse)greenMarker.Shape).Stroke = new SolidColorBrush(Colors.DarkGreen);
-            greenMarker.IsFirst = true;
+            ((Ellipse)newMarker.Shape).Fill = new SolidColorBrush(markerColour);
+            ((Ellipse)newMarker.Shape).Stroke = new SolidColorBrush(Colors.DarkGreen);
+            newMarker.IsFirst = true;
         }
         else
         {
             var markerColour = (Color)
                 ColorConverter.ConvertFromString(appSettings.UnselectedMarkerColour);
 
-            ((Ellipse)greenMarker.Shape).Fill = new SolidColorBrush(markerColour);
-            ((Ellipse)greenMarker.Shape).Stroke = new SolidColorBrush(Colors.DarkBlue);
+            ((Ellipse)newMarker.Shape).Fill = new SolidColorBrush(markerColour);
+            ((Ellipse)newMarker.Shape).Stroke = new SolidColorBrush(Colors.DarkBlue);
         }
 
-        greenMarker.MarkerID = "Marker-" + GenerateUniqueID(4);
-        greenMarker.PolygonID = sourcePolygonID;
+        newMarker.MarkerID = "Marker-" + GenerateUniqueID(4);
+        newMarker.PolygonID = sourcePolygonID;
 
-        PLatLon.MarkerID = greenMarker.MarkerID.ToString();
+        PLatLon.MarkerID = newMarker.MarkerID.ToString();
 
-        mapView.Markers.Add(greenMarker);
+        mapView.Markers.Add(newMarker);
 
-        return greenMarker.MarkerID.ToString();
+        return newMarker.MarkerID.ToString();
     }
 
     /// <summary>

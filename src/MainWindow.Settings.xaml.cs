@@ -82,11 +82,11 @@ namespace Drone_Mission_Factory
             if (!DisarmSettingsChangedEvents)
             {
                 // If the settings changed event is not disarmed then proceed.
-                var myMainWindow = (System.Windows.Controls.Grid) FindName("DMF");
+                var dmfGrid = (System.Windows.Controls.Grid) FindName("DMF");
                 // Requires an element named "DMF" that is a Grid, and a TextBox of this name
                 // reachable from it. A missing name gives null and the next line throws. A
                 // different element type throws at the cast.
-                var DMFSettingsDefaultLocationOnStartup = (System.Windows.Controls.TextBox) myMainWindow.FindName("DMFSettingsDefaultLocationOnStartup");
+                var DMFSettingsDefaultLocationOnStartup = (System.Windows.Controls.TextBox) dmfGrid.FindName("DMFSettingsDefaultLocationOnStartup");
                 // Only outer whitespace is trimmed; the value is not parsed or range-checked.
                 // "43.2971515,-3.0113098,15" is kept as typed, and a malformed entry is stored
                 // just the same.
@@ -109,10 +109,10 @@ namespace Drone_Mission_Factory
             if (!DisarmSettingsChangedEvents)
             {
                 // If the settings changed event is not disarmed then proceed.
-                var myMainWindow = (System.Windows.Controls.Grid) FindName("DMF");
+                var dmfGrid = (System.Windows.Controls.Grid) FindName("DMF");
                 // Same lookup rule as the startup location field: the named Grid and TextBox must
                 // exist and be of these types.
-                var DMFSettingsSplitMarkersIntermediateMarkerDistance = (System.Windows.Controls.TextBox) myMainWindow.FindName("DMFSettingsSplitMarkersIntermediateMarkerDistance");
+                var DMFSettingsSplitMarkersIntermediateMarkerDistance = (System.Windows.Controls.TextBox) dmfGrid.FindName("DMFSettingsSplitMarkersIntermediateMarkerDistance");
                 // Trimmed so that " 200 " still parses as 200.
                 var DMFSettingsSplitMarkersIntermediateMarkerDistanceValue = DMFSettingsSplitMarkersIntermediateMarkerDistance.Text.Trim();
 
@@ -145,10 +145,10 @@ namespace Drone_Mission_Factory
             {
                 // If the settings changed event is not disarmed then proceed.
 
-                var myMainWindow = (System.Windows.Controls.Grid) FindName("DMF");
+                var dmfGrid = (System.Windows.Controls.Grid) FindName("DMF");
                 // Same lookup rule as the other text settings. A missing or differently typed
                 // element fails here or on the next line.
-                var DMFSettingsPolygonSliceIntermediateMarkerDistance = (System.Windows.Controls.TextBox) myMainWindow.FindName("DMFSettingsPolygonSliceIntermediateMarkerDistance");
+                var DMFSettingsPolygonSliceIntermediateMarkerDistance = (System.Windows.Controls.TextBox) dmfGrid.FindName("DMFSettingsPolygonSliceIntermediateMarkerDistance");
                 // Trimmed before parsing, so surrounding spaces do not cause a parse failure.
                 var DMFSettingsPolygonSliceIntermediateMarkerDistanceValue = DMFSettingsPolygonSliceIntermediateMarkerDistance.Text.Trim();
 
@@ -180,9 +180,9 @@ namespace Drone_Mission_Factory
             if (!DisarmSettingsChangedEvents)
             {
                 // If the settings changed event is not disarmed then proceed.
-                var myMainWindow = (System.Windows.Controls.Grid) FindName("DMF");
+                var dmfGrid = (System.Windows.Controls.Grid) FindName("DMF");
                 // Same lookup rule as the other text settings.
-                var DMFSettingsMissionNamePrefix = (System.Windows.Controls.TextBox) myMainWindow.FindName("DMFSettingsMissionNamePrefix");
+                var DMFSettingsMissionNamePrefix = (System.Windows.Controls.TextBox) dmfGrid.FindName("DMFSettingsMissionNamePrefix");
                 // Outer spaces are trimmed, so any separator the user wants after the prefix is
                 // dropped. An empty box stores an empty prefix.
                 var DMFSettingsMissionNamePrefixValue = DMFSettingsMissionNamePrefix.Text.Trim();
@@ -216,9 +216,9 @@ namespace Drone_Mission_Factory
             if (!DisarmSettingsChangedEvents)
             {
                 // If the settings changed event is not disarmed then proceed.
-                var myMainWindow = (System.Windows.Controls.Grid) FindName("DMF");
+                var dmfGrid = (System.Windows.Controls.Grid) FindName("DMF");
                 // Same lookup rule as the other text settings.
-                var DMFSettingsProjectsDirectory = (System.Windows.Controls.TextBox) myMainWindow.FindName("DMFSettingsProjectsDirectory");
+                var DMFSettingsProjectsDirectory = (System.Windows.Controls.TextBox) dmfGrid.FindName("DMFSettingsProjectsDirectory");
                 // The path is trimmed but not checked for existence here. An empty box stores an
                 // empty folder setting.
                 var DMFSettingsProjectsDirectoryValue = DMFSettingsProjectsDirectory.Text.Trim();
@@ -250,9 +250,9 @@ namespace Drone_Mission_Factory
             if (!DisarmSettingsChangedEvents)
             {
                 // If the settings changed event is not disarmed then proceed.
-                var myMainWindow = (System.Windows.Controls.Grid) FindName("DMF");
+                var dmfGrid = (System.Windows.Controls.Grid) FindName("DMF");
                 // Same lookup rule as the other text settings.
-                var DMFSettingsKMLTemplatesDirectory = (System.Windows.Controls.TextBox) myMainWindow.FindName("DMFSettingsKMLTemplatesDirectory");
+                var DMFSettingsKMLTemplatesDirectory = (System.Windows.Controls.TextBox) dmfGrid.FindName("DMFSettingsKMLTemplatesDirectory");
                 // Trimmed only; the folder is not checked for existence before it is stored.
                 var DMFSettingsKMLTemplatesDirectoryValue = DMFSettingsKMLTemplatesDirectory.Text.Trim();
 
@@ -288,9 +288,9 @@ namespace Drone_Mission_Factory
             if (!DisarmSettingsChangedEvents)
             {
                 // If the settings changed event is not disarmed then proceed.
-                var myMainWindow = (System.Windows.Controls.Grid) FindName("DMF");
+                var dmfGrid = (System.Windows.Controls.Grid) FindName("DMF");
                 // Same lookup rule as the other text settings.
-                var DMFSettingsKMLTemplateName = (System.Windows.Controls.TextBox) myMainWindow.FindName("DMFSettingsKMLTemplateName");
+                var DMFSettingsKMLTemplateName = (System.Windows.Controls.TextBox) dmfGrid.FindName("DMFSettingsKMLTemplateName");
                 // The trimmed text is cleaned before the safety check, so the check sees the
                 // cleaned name, not the raw input.
                 var DMFSettingsKMLTemplateNameValue = DMFSettingsKMLTemplateName.Text.Trim();
