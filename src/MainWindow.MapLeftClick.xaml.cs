@@ -37,11 +37,9 @@ namespace Drone_Mission_Factory
 			MainViewModel vm = (MainViewModel)DataContext;
 			base.OnMouseMove(e);
 			Point mousePosition = Mouse.GetPosition(mapView);
-			double newlng = 0.0;
-			double newlat = 0.0;
 			// newlat and newlng are used again when the Control-click point is built below.
-			newlng = mapView.FromLocalToLatLng((int)mousePosition.X, (int)mousePosition.Y).Lng;
-			newlat = mapView.FromLocalToLatLng((int)mousePosition.X, (int)mousePosition.Y).Lat;
+			double newlng = mapView.FromLocalToLatLng((int)mousePosition.X, (int)mousePosition.Y).Lng;
+			double newlat = mapView.FromLocalToLatLng((int)mousePosition.X, (int)mousePosition.Y).Lat;
 
 			PointLatLng localPoint = mapView.FromLocalToLatLng((int)mousePosition.X, (int)mousePosition.Y);
 
@@ -228,7 +226,6 @@ namespace Drone_Mission_Factory
 								//This is where our code needs to be for inserting a marker between two existing markers.
 								isMarkerBeingMoved = false;
 
-								double distanceBetween = LocationHelper.DistanceBetweenTwoGPSCoordinates(locatedItem.Position, _SelectedOperatingAreaMarker.Position);
 								PointLatLng middle = Midpoint(_SelectedOperatingAreaMarker.Position, locatedItem.Position);
 								middle.PolygonID = _SelectedOperatingArea.PolygonID;
 								string marker1 = CreateMarker(middle, false, _SelectedOperatingArea.PolygonID);
@@ -237,11 +234,8 @@ namespace Drone_Mission_Factory
 								int insertIndex1 = _SelectedOperatingArea.Points.IndexOf(_SelectedOperatingAreaMarker.Position);
 								int insertIndex2 = _SelectedOperatingArea.Points.IndexOf(locatedItem.Position);
 
-								int minIndex = 0;
-								int maxIndex = _SelectedOperatingArea.Points.Count - 1;
-
-								minIndex = Math.Min(insertIndex1, insertIndex2);
-								maxIndex = Math.Max(insertIndex1, insertIndex2);
+								int minIndex = Math.Min(insertIndex1, insertIndex2);
+								int maxIndex = Math.Max(insertIndex1, insertIndex2);
 
 								// A gap of more than one can only be the first/last pair, so
 								// inserting at index 0 puts the midpoint on the closing edge.
@@ -382,7 +376,6 @@ namespace Drone_Mission_Factory
 
 				if (e.LeftButton == MouseButtonState.Pressed)
 				{
-					ObservableCollection<GMapMarker> overlappingMarkers = mapView.Markers;
 					GMapMarker markerUnderMouse = isOverMarker();
 					// Only markers of the selected area can be dragged. A click on another area's
 					// marker does nothing here.
@@ -400,32 +393,8 @@ namespace Drone_Mission_Factory
 						// Control with Shift does not match.
 						if (_SelectedOperatingArea != null && Keyboard.Modifiers.ToString() == "Control")
 						{
-							double TEMP_tolerance = double.MaxValue;
-							List<PointLatLng> listTwoPoints = new List<PointLatLng>();
-							List<PointLatLng> closestPoints = _SelectedOperatingArea.Points;
-							List<PointLatLng> twin = new List<PointLatLng>();
-							List<int> selectedPointsIndex = new List<int>();
-							for (int i = 0; i < closestPoints.Count - 1; i++)
-							{
-								PointLatLng point1 = closestPoints[i];
-								PointLatLng point2 = closestPoints[i + 1];
-								int indexOfPoint1 = i;
-								int indexOfPoint2 = i + 1;
-
-								double TEMP_distanceToMouseClick = LocationHelper.DistanceBetweenTwoGPSCoordinates(localPoint, closestPoints[i]);
-								if (TEMP_distanceToMouseClick < TEMP_tolerance)
-								{
-									TEMP_tolerance = TEMP_distanceToMouseClick;
-									//Smallest segment
-									twin = new List<PointLatLng> { point1, point2 };
-									//The -INDEX- of the closest marker found in _SelectedOperatingArea.
-									selectedPointsIndex = new List<int> { indexOfPoint1, indexOfPoint2 };
-								}
-							}
-
 							//Use this to determine where to insert the new marker.
 							//Find the 2 closest markers of _SelectedOperatingArea.Points against our clicked on point
-							List<PointLatLng> closestMarkersToClickedLocation = new List<PointLatLng>();
 							List<double> reusableListOfDistances = new List<double>();
 							foreach (var markerToCheck in _SelectedOperatingArea.Points)
 							{
@@ -502,7 +471,7 @@ namespace Drone_Mission_Factory
 						// areas overlap.
 						if (isInsidePolygon(localPoint, gp.Points))
 						{
-							_SelectedOperatingArea = (GMapPolygon)m;
+							_SelectedOperatingArea = gp;
 							// If no mission has this PolygonID, SelectedMission becomes null.
 							var polygonMission = vm.Missions.FirstOrDefault(p => p.PolygonID == _SelectedOperatingArea.PolygonID);
 							vm.SelectedMission = polygonMission;

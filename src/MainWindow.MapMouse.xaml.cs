@@ -74,10 +74,6 @@ namespace Drone_Mission_Factory
             }
             disableProjectsSelectedProjectChanged = false;
 
-
-
-            ProjectModel SP = vm.SelectedProject;
-
             populateMissions();
             populateGMap();
         }
@@ -118,7 +114,6 @@ namespace Drone_Mission_Factory
 
         private void MainWindow_StateChanged(object? sender, EventArgs e)
         {
-            Grid? mainGrid = (Grid)FindName("DMF");
         }
 
         private void MainWindow_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -143,7 +138,6 @@ namespace Drone_Mission_Factory
         }
         private void mapView_OnMapZoomChanged()
         {
-            double t = mapView.Zoom;
         }
 
         private void mapView_Loaded(object sender, RoutedEventArgs e)
@@ -153,8 +147,7 @@ namespace Drone_Mission_Factory
             // the prefix leaves the display label used in the switch.
             if (DMFSettingsMapProvider.Items.Count > 0 && DMFSettingsMapProvider.SelectedItem != null)
             {
-                var selectedItem = (ComboBox?)FindName("DMFSettingsMapProvider");
-                string? item = selectedItem.SelectedItem.ToString();
+                string? item = DMFSettingsMapProvider.SelectedItem.ToString();
                 item = item.Replace("System.Windows.Controls.ComboBoxItem: ", "");
 
                 switch (item)
@@ -287,7 +280,6 @@ namespace Drone_Mission_Factory
 
             // Convert hex to RGB
             string hexWithoutHash = hex.Substring(1);
-            int length = hexWithoutHash.Length;
             byte r, g, b;
 
             r = Convert.ToByte(hexWithoutHash.Substring(0, 2), 16);
@@ -716,10 +708,7 @@ namespace Drone_Mission_Factory
                             var cursor = _SelectedOperatingArea.Points[i];
                             if (cursor.PolygonID == _SelectedOperatingArea.PolygonID)
                             {
-                                cursor = new PointLatLng();
                                 PointLatLng newPoint = cursor;
-                                newPoint = _SelectedOperatingArea.Points[i];
-                                cursor = _SelectedOperatingArea.Points[i];
                                 if (cursor.MarkerID == overMarker.MarkerID)
                                 {
                                     newPoint.IsFirst = true;
@@ -761,7 +750,7 @@ namespace Drone_Mission_Factory
                             {
 
 
-                                if (marker.PolygonID == ((GMapMarker)_SelectedOperatingArea).PolygonID)
+                                if (marker.PolygonID == _SelectedOperatingArea.PolygonID)
                                 {
                                     if (marker.IsFirst == false)
                                     {
@@ -868,7 +857,7 @@ namespace Drone_Mission_Factory
                     File.Copy(Path.Combine(appSettings.TemplatesPath, appSettings.TemplateName), Path.Combine(appSettings.ProjectsFolder, currentProject, currentFileName), true);
 
 
-                    saveKML(Path.Combine(appSettings.ProjectsFolder, currentProject, currentFileName).ToString(), _SelectedOperatingArea.Points);
+                    saveKML(Path.Combine(appSettings.ProjectsFolder, currentProject, currentFileName), _SelectedOperatingArea.Points);
                     vm.Missions.Add(new MissionModel { FullPath = Path.Combine(appSettings.ProjectsFolder, currentProject, currentFileName), Name = NormaliseFileName(currentFileName) , FileName = currentFileName, DateModified = DateTime.Now.ToString("dd_HH-mm-ss"), PolygonID = _SelectedOperatingArea.PolygonID, SurfaceArea = createMeasurementString(), TotalPoints = "Points " + _SelectedOperatingArea.Points.Count.ToString() });
 
                     SelectedProject.TotalMissions = "Missions " + vm.Missions.Count.ToString();

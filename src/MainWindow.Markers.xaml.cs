@@ -221,11 +221,11 @@ public partial class MainWindow : Window
         newMarker.MarkerID = "Marker-" + GenerateUniqueID(4);
         newMarker.PolygonID = sourcePolygonID;
 
-        PLatLon.MarkerID = newMarker.MarkerID.ToString();
+        PLatLon.MarkerID = newMarker.MarkerID;
 
         mapView.Markers.Add(newMarker);
 
-        return newMarker.MarkerID.ToString();
+        return newMarker.MarkerID;
     }
 
     /// <summary>
@@ -294,8 +294,7 @@ public partial class MainWindow : Window
 
             // The second loop carries on from where the first stopped. It does not restart at the
             // end marker.
-            int currentPointIndex = 0;
-            currentPointIndex = startMarkerIndexInList + 1;
+            int currentPointIndex = startMarkerIndexInList + 1;
 
             PointLatLng newPoint = sourcePolygon.Points[startMarkerIndexInList];
             newPoint.PolygonID = newPolygonID;
@@ -377,11 +376,8 @@ public partial class MainWindow : Window
     /// </summary>
     public bool areMarkersNeighbours(int index1, int index2)
     {
-        int leftIndex = 0;
-        int rightIndex = _SelectedOperatingArea.Points.Count - 1;
-
-        leftIndex = Math.Min(index1, index2);
-        rightIndex = Math.Max(index1, index2);
+        int leftIndex = Math.Min(index1, index2);
+        int rightIndex = Math.Max(index1, index2);
 
         //list starts with 0.  marker 2 and marker 1 are neighbours when both of these are true
         if (

@@ -87,7 +87,6 @@ namespace Drone_Mission_Factory
         public void Intro()
         {
             Grid TheIntro = (Grid)FindName("GridIntro");
-            Grid TheDMF = (Grid)FindName("DMF");
             Grid TheAbout = (Grid)FindName("GridAbout");
 
             TheIntro.Visibility = Visibility.Visible;
@@ -154,7 +153,6 @@ namespace Drone_Mission_Factory
             {
                 try
                 {
-                    Grid TheIntro = (Grid)FindName("GridIntro");
                     GridIntroEVLogo.Opacity = 0;
                     GridIntroEVLogo.Visibility = Visibility.Visible;
                 }
@@ -171,7 +169,6 @@ namespace Drone_Mission_Factory
                 {
                     try
                     {
-                        Grid TheIntro = (Grid)FindName("GridIntro");
                         GridIntroEVLogo.Opacity = theOpacity;
                     }
                     catch
@@ -377,7 +374,7 @@ namespace Drone_Mission_Factory
                             .OrderBy(file => File.GetCreationTimeUtc(file))
                             .ToArray();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         Trace.WriteLine("Exception getting KML files");
                         // Missions were already cleared, so a folder that cannot be listed leaves
@@ -584,10 +581,9 @@ namespace Drone_Mission_Factory
             try
             {
                 string iniContent = System.IO.File.ReadAllText(iniFilePath);
-                string pattern = @"(?<key>" + Regex.Escape(valueName) + @")=(?<value>.*)";
                 // The key must start the text or follow whitespace, and must sit directly against
                 // '='. '.' stops at '\n' but takes a trailing '\r', hence the Replace below.
-                pattern = $@"(^|\s)(?<key>{Regex.Escape(valueName)})=(?<value>.*)(?=$|\s)";
+                string pattern = $@"(^|\s)(?<key>{Regex.Escape(valueName)})=(?<value>.*)(?=$|\s)";
                 Match match = Regex.Match(iniContent, pattern);
 
                 if (match.Success)
@@ -673,9 +669,7 @@ namespace Drone_Mission_Factory
         /// </summary>
         public void UpdateOrCreateIniValue2(string valueName, string newValue)
         {
-            string iniFilePath = Path.Combine(
-            Path.Combine(appSettings.AppFolder, "AppInfo.ini")
-            );
+            string iniFilePath = Path.Combine(appSettings.AppFolder, "AppInfo.ini");
 
             try
             {
