@@ -292,16 +292,15 @@ namespace Drone_Mission_Factory
                 {
                     foreach (var directory in Directory.EnumerateDirectories(directoryPath))
                     {
-                        var fullDirectoryPath = directory;
                         // Only the last path segment is kept, so FolderInfo alone cannot be used
                         // to reopen the folder.
                         var name = System.IO.Path.GetFileName(directory);
                         // File.GetLastWriteTime also accepts a directory path and returns the
                         // folder's own write time, not the newest time among its files.
-                        var lastModifiedDate = File.GetLastWriteTime(fullDirectoryPath);
+                        var lastModifiedDate = File.GetLastWriteTime(directory);
                         // Counts only files directly in the folder. Subfolders and their contents
                         // are not included.
-                        var fileCount = Directory.GetFiles(fullDirectoryPath).Length;
+                        var fileCount = Directory.GetFiles(directory).Length;
 
                         var folderInfo = new FolderInfo
                         {

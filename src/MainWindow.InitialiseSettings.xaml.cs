@@ -69,23 +69,23 @@ namespace Drone_Mission_Factory
                 UpdateOrCreateIniValue("SplitMarkersIntermediateMarkerDistance", appSettings.SplitMarkersIntermediateMarkerDistance.ToString());
 
                 UpdateOrCreateIniValue("SnapMapToMissionOnSelect", appSettings.SnapMapToMissionOnSelect.ToString());
-                UpdateOrCreateIniValue("MapProvider", appSettings.MapProvider.ToString());
+                UpdateOrCreateIniValue("MapProvider", appSettings.MapProvider);
 
                 UpdateOrCreateIniValue("AutomaticFileNamingEnabled", appSettings.AutomaticFileNamingEnabled.ToString());
                 UpdateOrCreateIniValue("ShowCentreCrossHair", appSettings.ShowCentreCrossHair.ToString());
-                UpdateOrCreateIniValue("DefaultLocationOnStartup", appSettings.DefaultLocationOnStartup.ToString());
+                UpdateOrCreateIniValue("DefaultLocationOnStartup", appSettings.DefaultLocationOnStartup);
 
                 // Colours are saved as the names held in appSettings. To be preselected on a later
                 // start, a name must match an entry of the colour list below exactly, including
                 // case.
-                UpdateOrCreateIniValue("UnselectedMarkerColour", appSettings.UnselectedMarkerColour.ToString());
-                UpdateOrCreateIniValue("SelectedFirstMarkerColour", appSettings.SelectedFirstMarkerColour.ToString());
-                UpdateOrCreateIniValue("SelectedMarkerColour", appSettings.SelectedMarkerColour.ToString());
-                UpdateOrCreateIniValue("SelectedPolygonColour", appSettings.SelectedPolygonColour.ToString());
-                UpdateOrCreateIniValue("UnselectedPolygonColour", appSettings.UnselectedPolygonColour.ToString());
-                UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", appSettings.CurrentlySelectedMarkerColour.ToString());
+                UpdateOrCreateIniValue("UnselectedMarkerColour", appSettings.UnselectedMarkerColour);
+                UpdateOrCreateIniValue("SelectedFirstMarkerColour", appSettings.SelectedFirstMarkerColour);
+                UpdateOrCreateIniValue("SelectedMarkerColour", appSettings.SelectedMarkerColour);
+                UpdateOrCreateIniValue("SelectedPolygonColour", appSettings.SelectedPolygonColour);
+                UpdateOrCreateIniValue("UnselectedPolygonColour", appSettings.UnselectedPolygonColour);
+                UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", appSettings.CurrentlySelectedMarkerColour);
 
-                UpdateOrCreateIniValue("MovingMarkerColour", appSettings.MovingMarkerColour.ToString());
+                UpdateOrCreateIniValue("MovingMarkerColour", appSettings.MovingMarkerColour);
 
             }
             
@@ -107,7 +107,7 @@ namespace Drone_Mission_Factory
                         // appSettings and stays unchanged in the file, since only an empty value
                         // is written back. Hex forms such as #FF00FF00 pass this check as well as
                         // named colours.
-                        var color = ColorConverter.ConvertFromString(MovingMarkerColour);
+                        ColorConverter.ConvertFromString(MovingMarkerColour);
                         // The text is stored exactly as read, not normalised. Its spelling and
                         // case are what the colour dropdowns compare against further down.
                         appSettings.MovingMarkerColour  = MovingMarkerColour;
@@ -123,7 +123,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("MovingMarkerColour", appSettings.MovingMarkerColour.ToString());
+                    UpdateOrCreateIniValue("MovingMarkerColour", appSettings.MovingMarkerColour);
                 }
 
                 var CurrentlySelectedMarkerColour = ReadIniValue("CurrentlySelectedMarkerColour");
@@ -131,7 +131,7 @@ namespace Drone_Mission_Factory
                 {
                     try
                     {
-                        var color = ColorConverter.ConvertFromString(CurrentlySelectedMarkerColour);
+                        ColorConverter.ConvertFromString(CurrentlySelectedMarkerColour);
                         appSettings.CurrentlySelectedMarkerColour = CurrentlySelectedMarkerColour;
                     }
                     catch (FormatException)
@@ -145,7 +145,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", appSettings.CurrentlySelectedMarkerColour.ToString());
+                    UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", appSettings.CurrentlySelectedMarkerColour);
                 }
 
                 var UnselectedPolygonColour = ReadIniValue("UnselectedPolygonColour");
@@ -153,7 +153,7 @@ namespace Drone_Mission_Factory
                 {
                     try
                     {
-                        var color = ColorConverter.ConvertFromString(UnselectedPolygonColour);
+                        ColorConverter.ConvertFromString(UnselectedPolygonColour);
                         appSettings.UnselectedPolygonColour = UnselectedPolygonColour;
                     }
                     catch (FormatException)
@@ -167,7 +167,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("UnselectedPolygonColour", appSettings.UnselectedPolygonColour.ToString());
+                    UpdateOrCreateIniValue("UnselectedPolygonColour", appSettings.UnselectedPolygonColour);
                 }
 
                 var SelectedPolygonColour = ReadIniValue("SelectedPolygonColour");
@@ -175,7 +175,7 @@ namespace Drone_Mission_Factory
                 {
                     try
                     {
-                        var color = ColorConverter.ConvertFromString(SelectedPolygonColour);
+                        ColorConverter.ConvertFromString(SelectedPolygonColour);
                         appSettings.SelectedPolygonColour = SelectedPolygonColour;
                     }
                     catch (FormatException)
@@ -189,7 +189,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("SelectedPolygonColour", appSettings.SelectedPolygonColour.ToString());
+                    UpdateOrCreateIniValue("SelectedPolygonColour", appSettings.SelectedPolygonColour);
                 }
 
                 var SelectedMarkerColour = ReadIniValue("SelectedMarkerColour");
@@ -197,7 +197,7 @@ namespace Drone_Mission_Factory
                 {
                     try
                     {
-                        var color = ColorConverter.ConvertFromString(SelectedMarkerColour);
+                        ColorConverter.ConvertFromString(SelectedMarkerColour);
                         appSettings.SelectedMarkerColour = SelectedMarkerColour;
                     }
                     catch (FormatException)
@@ -211,7 +211,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("SelectedMarkerColour", appSettings.SelectedMarkerColour.ToString());
+                    UpdateOrCreateIniValue("SelectedMarkerColour", appSettings.SelectedMarkerColour);
                 }
 
                 var SelectedFirstMarkerColour = ReadIniValue("SelectedFirstMarkerColour");
@@ -219,7 +219,7 @@ namespace Drone_Mission_Factory
                 {
                     try
                     {
-                        var color = ColorConverter.ConvertFromString(SelectedFirstMarkerColour);
+                        ColorConverter.ConvertFromString(SelectedFirstMarkerColour);
                         appSettings.SelectedFirstMarkerColour = SelectedFirstMarkerColour;
                     }
                     catch (FormatException)
@@ -233,7 +233,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("SelectedFirstMarkerColour", appSettings.SelectedFirstMarkerColour.ToString());
+                    UpdateOrCreateIniValue("SelectedFirstMarkerColour", appSettings.SelectedFirstMarkerColour);
                 }
 
                 var UnselectedMarkerColour = ReadIniValue("UnselectedMarkerColour");
@@ -241,7 +241,7 @@ namespace Drone_Mission_Factory
                 {
                     try
                     {
-                        var color = ColorConverter.ConvertFromString(UnselectedMarkerColour);
+                        ColorConverter.ConvertFromString(UnselectedMarkerColour);
                         appSettings.UnselectedMarkerColour = UnselectedMarkerColour;
                     }
                     catch (FormatException)
@@ -255,7 +255,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("UnselectedMarkerColour", appSettings.UnselectedMarkerColour.ToString());
+                    UpdateOrCreateIniValue("UnselectedMarkerColour", appSettings.UnselectedMarkerColour);
                 }
 
 
@@ -275,7 +275,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("DefaultLocationOnStartup", appSettings.DefaultLocationOnStartup.ToString());
+                    UpdateOrCreateIniValue("DefaultLocationOnStartup", appSettings.DefaultLocationOnStartup);
                 }
 
 
@@ -355,7 +355,7 @@ namespace Drone_Mission_Factory
                     // As in the first-run branch, the default is combined with the app folder
                     // before it is written back.
                     appSettings.ProjectsFolder = Path.Combine(appSettings.AppFolder, appSettings.ProjectsFolder);
-                    UpdateOrCreateIniValue("ProjectsFolder", appSettings.ProjectsFolder.ToString());
+                    UpdateOrCreateIniValue("ProjectsFolder", appSettings.ProjectsFolder);
                 }
 
                 var TemplatesPath = ReadIniValue("TemplatesPath");
@@ -373,7 +373,7 @@ namespace Drone_Mission_Factory
                 else
                 {
                     appSettings.TemplatesPath = Path.Combine(appSettings.AppFolder, appSettings.TemplatesPath);
-                    UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath.ToString());
+                    UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath);
                 }
 
                 var TemplateName = ReadIniValue("TemplateName");
@@ -390,7 +390,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("TemplateName", appSettings.TemplateName.ToString());
+                    UpdateOrCreateIniValue("TemplateName", appSettings.TemplateName);
                 }
 
                 var MissionPrefix = ReadIniValue("MissionPrefix");
@@ -407,7 +407,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("MissionPrefix", appSettings.MissionPrefix.ToString());
+                    UpdateOrCreateIniValue("MissionPrefix", appSettings.MissionPrefix);
                 }
 
                 var MeasuringSystem = ReadIniValue("MeasuringSystem");
@@ -427,7 +427,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("MeasuringSystem", appSettings.MeasuringSystem.ToString());
+                    UpdateOrCreateIniValue("MeasuringSystem", appSettings.MeasuringSystem);
                 }
 
                 var MapProvider = ReadIniValue("MapProvider");
@@ -446,7 +446,7 @@ namespace Drone_Mission_Factory
                 }
                 else
                 {
-                    UpdateOrCreateIniValue("MapProvider", appSettings.MapProvider.ToString());
+                    UpdateOrCreateIniValue("MapProvider", appSettings.MapProvider);
                 }
 
                 var SnapMapToMissionOnSelect = ReadIniValue("SnapMapToMissionOnSelect");
@@ -601,11 +601,10 @@ namespace Drone_Mission_Factory
             {
                 try
                 {
-                    // Path.Combine with a single element returns it unchanged, so this creates
-                    // ProjectsFolder itself, along with its parents. A failure such as an invalid
-                    // path or a missing permission is swallowed, and the folder may still be
-                    // absent afterwards.
-                    Directory.CreateDirectory(Path.Combine(new string[] { appSettings.ProjectsFolder })); 
+                    // This creates ProjectsFolder along with its parents. A failure such as an
+                    // invalid path or a missing permission is swallowed, and the folder may still
+                    // be absent afterwards.
+                    Directory.CreateDirectory(appSettings.ProjectsFolder);
                 }
                 catch
                 {
@@ -884,7 +883,6 @@ namespace Drone_Mission_Factory
             {
                 cbDMFSettingsSelectedFirstMarkerColour.Items.Add(colourName);
             }
-            itemIndex = null;
             itemIndex = cbDMFSettingsSelectedFirstMarkerColour.Items
                             .Cast<string>()
                             .Where(item => item == appSettings.SelectedFirstMarkerColour)
@@ -905,7 +903,6 @@ namespace Drone_Mission_Factory
             {
                 cbDMFSettingsSelectedMarkerColour.Items.Add(colourName);
             }
-            itemIndex = null;
             itemIndex = cbDMFSettingsSelectedMarkerColour.Items
                             .Cast<string>()
                             .Where(item => item == appSettings.SelectedMarkerColour)
@@ -925,7 +922,6 @@ namespace Drone_Mission_Factory
             {
                 cbDMFSettingsSelectedPolygonColour.Items.Add(colourName);
             }
-            itemIndex = null;
             itemIndex = cbDMFSettingsSelectedPolygonColour.Items
                             .Cast<string>()
                             .Where(item => item == appSettings.SelectedPolygonColour)
@@ -949,16 +945,6 @@ namespace Drone_Mission_Factory
 
 
 
-            itemIndex = null;
-            for (int i = 0; i < cbDMFSettingsUnselectedPolygonColour.Items.Count - 1; i++)
-            {
-                object item = cbDMFSettingsUnselectedPolygonColour.Items[i];
-                if (cbDMFSettingsUnselectedPolygonColour.Items[i] == appSettings.UnselectedPolygonColour)
-                {
-                    itemIndex = i;
-                    break;
-                }
-            }
             itemIndex = cbDMFSettingsUnselectedPolygonColour.Items
                             .Cast<string>()
                             .Where(item => item == appSettings.UnselectedPolygonColour)
@@ -978,7 +964,6 @@ namespace Drone_Mission_Factory
             {
                 cbDMFSettingsCurrentlySelectedMarkerColour.Items.Add(colourName);
             }
-            itemIndex = null;
             itemIndex = cbDMFSettingsCurrentlySelectedMarkerColour.Items
                             .Cast<string>()
                             .Where(item => item == appSettings.CurrentlySelectedMarkerColour)
@@ -998,7 +983,6 @@ namespace Drone_Mission_Factory
             {
                 cbDMFSettingsMovingMarkerColour.Items.Add(colourName);
             }
-            itemIndex = null;
             itemIndex = cbDMFSettingsMovingMarkerColour.Items
                             .Cast<string>()
                             .Where(item => item == appSettings.MovingMarkerColour)

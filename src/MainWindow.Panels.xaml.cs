@@ -43,8 +43,7 @@ namespace Drone_Mission_Factory
                     bool? result = DMF_YesNo_DialogObj.ShowDialog();
                     if (result == true)
                     {
-                        MainViewModel mainViewModel;
-                        mainViewModel = (MainViewModel)DataContext;
+                        MainViewModel mainViewModel = (MainViewModel)DataContext;
                         // Checked again because the modal dialog ran in between.
                         if (_SelectedOperatingArea != null)
                         {
@@ -148,8 +147,8 @@ namespace Drone_Mission_Factory
             var oldProvider = mapView.MapProvider;
             // The keyword search goes through the active map provider, so OpenStreetMap is set
             // only for the lookup and the previous provider is put back afterwards.
-            mapView.MapProvider = OpenStreetMapProvider.Instance; //// Use Specific Map Here
-            mapView.SetPositionByKeywords(locationToFind.ToString());
+            mapView.MapProvider = OpenStreetMapProvider.Instance;
+            mapView.SetPositionByKeywords(locationToFind);
             mapView.MapProvider = oldProvider;
         }
 

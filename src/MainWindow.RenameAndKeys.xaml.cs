@@ -265,7 +265,7 @@ namespace Drone_Mission_Factory
 
                         }
 
-                        if (FoundSerialNumber == 0) { FoundSerialNumber = FoundSerialNumber + 1; } else { FoundSerialNumber = FoundSerialNumber + 1; }
+                        FoundSerialNumber = FoundSerialNumber + 1;
 
                         var aCurrentParticularQuadrantCount = CountQuadrantsList.FirstOrDefault(q => q.Quadrant == anItem.Quadrant);
                         // The serial is stored back so the next polygon in the same quadrant gets
@@ -279,10 +279,9 @@ namespace Drone_Mission_Factory
                         {
                             // With a prefix of "MSN", the second polygon in the SW quadrant is
                             // named "MSN-SW-2.kml".
-                            var newFileName = appSettings.MissionPrefix + "-" + anItem.Quadrant.ToString() + "-" + FoundSerialNumber + ".kml";
+                            var newFileName = appSettings.MissionPrefix + "-" + anItem.Quadrant + "-" + FoundSerialNumber + ".kml";
 
-                            List<FileNameFromFilenameTo> aFileNameFromFilenameToListSubset2 = FileNameFromFilenameToList.Where(q => q.PolygonID == anItem.PolygonID).ToList();
-                            string temporaryFileName = aFileNameFromFilenameToListSubset2[0].ToFileName;
+                            string temporaryFileName = aFileNameFromFilenameToListSubset[0].ToFileName;
 
                             var vm = (MainViewModel)DataContext;
                             var pathFrom = Path.Combine(appSettings.ProjectsFolder, vm.SelectedProject.Name, temporaryFileName);
@@ -489,8 +488,6 @@ namespace Drone_Mission_Factory
 
         public void CreateNewPointsDuo()
         {
-            GMapMarker theMarkerHit = isOverMarker();
-
             if (this._SelectedOperatingAreaMarker != null)
             {
                 // This is the index of the selected marker within the area's points. It stays 0 if
@@ -601,10 +598,9 @@ namespace Drone_Mission_Factory
             if (thePoints.Count > 0)
             {
 
-                IList<PointLatLng> points = thePoints;
                 IList<PointLatLng> pointsInMeters = new List<PointLatLng>();
 
-                foreach (PointLatLng point in points)
+                foreach (PointLatLng point in thePoints)
                 {
                     // Degrees become metres at 111319.49 m per degree, the length of one degree on
                     // the equator; longitude is scaled further by the cosine of the point's
@@ -623,7 +619,7 @@ namespace Drone_Mission_Factory
                 // on each side on the equator is about 111.3 m × 111.3 m ≈ 12,392 m².
                 var Area = Math.Abs(pointsInMeters.Take(pointsInMeters.Count - 1).Select((p, i) => (pointsInMeters[i + 1].Lat - p.Lat) * (pointsInMeters[i + 1].Lng + p.Lng)).Sum() / 2);
 
-                return (double)Area;
+                return Area;
             }
             else
             {
@@ -640,7 +636,6 @@ namespace Drone_Mission_Factory
 
             // Each listed character is removed, not replaced, so "a:b" becomes "ab", and a name
             // made only of these characters becomes empty.
-            filename = filename.Replace("\\", "");
             filename = filename.Replace("\\", "");
             filename = filename.Replace("//", "");
             filename = filename.Replace("/", "");
@@ -712,9 +707,9 @@ namespace Drone_Mission_Factory
             {
                 TextBox textBox = (TextBox)this.DMF.FindName("DMFSettingsProjectsDirectory");
                 // Only a folder that exists is copied into the settings box.
-                if (System.IO.Directory.Exists(dialog.FolderName.ToString()))
+                if (System.IO.Directory.Exists(dialog.FolderName))
                 {
-                    textBox.Text = dialog.FolderName.ToString();
+                    textBox.Text = dialog.FolderName;
                 }
             }
         }
@@ -726,9 +721,9 @@ namespace Drone_Mission_Factory
             if (dialog.ShowDialog() == true)
             {
                 TextBox textBox = (TextBox)this.DMF.FindName("DMFSettingsKMLTemplatesDirectory");
-                if (System.IO.Directory.Exists(dialog.FolderName.ToString()))
+                if (System.IO.Directory.Exists(dialog.FolderName))
                 {
-                    textBox.Text = dialog.FolderName.ToString();
+                    textBox.Text = dialog.FolderName;
                 }
             }
         }

@@ -95,7 +95,7 @@ namespace Drone_Mission_Factory
                 // Update the application settings with the new value.
                 appSettings.DefaultLocationOnStartup = DMFSettingsDefaultLocationOnStartupValue;
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("DefaultLocationOnStartup", appSettings.DefaultLocationOnStartup.ToString());
+                UpdateOrCreateIniValue("DefaultLocationOnStartup", appSettings.DefaultLocationOnStartup);
             }
         }
 
@@ -201,7 +201,7 @@ namespace Drone_Mission_Factory
                 }
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("MissionPrefix", appSettings.MissionPrefix.ToString());
+                UpdateOrCreateIniValue("MissionPrefix", appSettings.MissionPrefix);
             }
         }
 
@@ -236,7 +236,7 @@ namespace Drone_Mission_Factory
                 }
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("ProjectsFolder", appSettings.ProjectsFolder.ToString());
+                UpdateOrCreateIniValue("ProjectsFolder", appSettings.ProjectsFolder);
             }
         }
 
@@ -270,7 +270,7 @@ namespace Drone_Mission_Factory
                 }
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath.ToString());
+                UpdateOrCreateIniValue("TemplatesPath", appSettings.TemplatesPath);
             }
         }
 
@@ -322,7 +322,7 @@ namespace Drone_Mission_Factory
                     }
 
                     // Update or create the corresponding INI file value.
-                    UpdateOrCreateIniValue("TemplateName", appSettings.TemplateName.ToString());
+                    UpdateOrCreateIniValue("TemplateName", appSettings.TemplateName);
                 }
                 else
                 {
@@ -365,7 +365,7 @@ namespace Drone_Mission_Factory
                 UpdateOrCreateIniValue("UnselectedMarkerColour", comboBoxItem);
 
                 // Converts the colour name to a colour.
-                object NewUnselectedMarkerColour = System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
                 // ConvertFromString throws for a name WPF does not recognise, so this assignment
                 // only happens for a valid colour name. The INI write above happens first, before
                 // that check. ComboBoxItem.ToString() has the form
@@ -392,7 +392,7 @@ namespace Drone_Mission_Factory
                 UpdateOrCreateIniValue("SelectedFirstMarkerColour", comboBoxItem);
 
                 // Converts the colour name to a colour.
-                object newSelectedFirstMarkerColour = System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
                 // Same order as the unselected marker handler: INI first, then the name is parsed,
                 // then appSettings is set only if parsing succeeded.
                 appSettings.SelectedFirstMarkerColour = comboBoxItem;
@@ -416,7 +416,7 @@ namespace Drone_Mission_Factory
                 UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", comboBoxItem);
 
                 // Converts the colour name to a colour.
-                object NewCurrentlySelectedMarkerColour = System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
                 // Set only after ConvertFromString accepts the name. The INI key is already
                 // written at this point.
                 appSettings.CurrentlySelectedMarkerColour = comboBoxItem;
@@ -441,7 +441,7 @@ namespace Drone_Mission_Factory
                 UpdateOrCreateIniValue("SelectedMarkerColour", comboBoxItem);
 
                 // Converts the colour name to a colour.
-                object NewSelectedMarkerColour = System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
                 // Same rule as the other colour handlers: an unrecognised name stops here, after
                 // the INI write.
                 appSettings.SelectedMarkerColour = comboBoxItem;
@@ -465,7 +465,7 @@ namespace Drone_Mission_Factory
                 UpdateOrCreateIniValue("SelectedPolygonColour", comboBoxItem);
 
                 // Converts the colour name to a colour.
-                object NewSelectedPolygonColour = System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
                 // Stored as the colour name string, not as the parsed Color. Readers must convert
                 // it again.
                 appSettings.SelectedPolygonColour = comboBoxItem;
@@ -489,7 +489,7 @@ namespace Drone_Mission_Factory
                 UpdateOrCreateIniValue("UnselectedPolygonColour", comboBoxItem);
 
                 // Converts the colour name to a colour.
-                object NewUnselectedPolygonColour = System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
                 // Reached only when the stripped item text is a colour name WPF can parse.
                 appSettings.UnselectedPolygonColour = comboBoxItem;
             }
@@ -512,7 +512,7 @@ namespace Drone_Mission_Factory
                 UpdateOrCreateIniValue("MovingMarkerColour", comboBoxItem);
 
                 // Converts the colour name to a colour.
-                object newMovingMarkerColour = System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
                 // Same rule as the other colour handlers: the INI holds the name before parsing,
                 // and appSettings gets it only after parsing succeeds.
                 appSettings.MovingMarkerColour = comboBoxItem;
