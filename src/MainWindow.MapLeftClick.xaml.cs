@@ -28,10 +28,6 @@ namespace Drone_Mission_Factory
 {
 	public partial class MainWindow : Window
 	{
-		
-		//*----------------------
-		//This is the primary interface window when the program first starts.
-
 		private void mapView_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
 			MainViewModel vm = (MainViewModel)DataContext;

@@ -135,7 +135,7 @@ namespace Drone_Mission_Factory
         }
 
         /// <summary>
-        /// Controls intermediate marker distance when adding a new polygorn. This controls the distance
+        /// Controls intermediate marker distance when adding a new polygon. This controls the distance
         /// between the created points between the first two sets of points. e.g. every 200m.
         /// </summary>
         private void PolygonSliceIntermediateMarkerDistance_TextChanged(object sender, System.Windows.RoutedEventArgs e)

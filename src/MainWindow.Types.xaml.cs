@@ -72,7 +72,7 @@ namespace Drone_Mission_Factory
             /// <param name="lat">The current latitude in degrees.</param>
             /// <param name="lon">The current longitude in degrees.</param>
             /// <param name="direction">The travel direction (N, S, E, W, NE, NW, SE, SW).</param>
-            /// <param name="distance">The distance to travel in meters (default is 1 meter).</param>
+            /// <param name="distance">The distance to travel, in the unit of the radius (default 1).</param>
             /// <returns>A tuple holding the new latitude and longitude.</returns>
             public (double, double) CalculateCoordinate(double lat, double lon, string direction, double distance = 1.0)
             {
@@ -150,7 +150,7 @@ namespace Drone_Mission_Factory
         public class QuadrantData
         {
             public string PolygonID { get; set; }   // unique identifier of the polygon
-            public string Quadrant { get; set; }    // direction in which the polygon is to be extended (e.g., N, S,...)
+            public string Quadrant { get; set; }    // quarter of the map the polygon lies in: NE, NW, SE or SW
             public QuadrantData(string polygonID, string quadrant)  
             {
                 PolygonID = polygonID;
