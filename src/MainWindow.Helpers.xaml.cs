@@ -1,16 +1,8 @@
 using System;
 using System.IO;
 using GMap.NET;
-using GMap.NET.MapProviders;
-using GMap.NET.WindowsPresentation;
-using System.Diagnostics.CodeAnalysis;
 using System.Windows;
-using System.Text.Json;
-using System.Windows.Shapes;
 using System.Collections.Generic;
-using System.Windows.Controls;
-using static Drone_Mission_Factory.MainWindow;
-using System.Net.NetworkInformation;
 
 namespace Drone_Mission_Factory
 {

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using GMap.NET;
 
 namespace Drone_Mission_Factory
 {

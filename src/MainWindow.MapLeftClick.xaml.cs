@@ -2,27 +2,16 @@ using GMap.NET;
 using GMap.NET.WindowsPresentation;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using System.Windows.Controls.Ribbon;
-using System.Windows.Xps;
 
 using Drone_Mission_Factory.MVVM.ViewModel;
 using Drone_Mission_Factory.MVVM.Model;
-using GMap.NET.MapProviders;
-using System.Security.RightsManagement;
-using GMap.NET.ObjectModel;
-using System.Diagnostics.Eventing.Reader;
-using System.Windows.Documents;
-using System.Windows.Markup;
 
 namespace Drone_Mission_Factory
 {

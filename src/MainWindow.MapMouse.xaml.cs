@@ -15,20 +15,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using System.Xml.Linq;
-using System.Xml.Schema;
 using Drone_Mission_Factory.MVVM.ViewModel;
 using Drone_Mission_Factory.MVVM.Model;
 using System.Text;
-using System.Xml.XPath;
-using System.Windows.Controls.Primitives;
 using System.Text.RegularExpressions;
-using System.Windows.Media.Media3D;
-using System.Windows.Media.TextFormatting;
-using GMap.NET.Projections;
-using System.Windows.Documents;
 using Path = System.IO.Path;
 
 

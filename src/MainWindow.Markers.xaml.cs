@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Drone_Mission_Factory.MVVM.ViewModel;
 using GMap.NET;
-using GMap.NET.MapProviders;
 using GMap.NET.WindowsPresentation;
-using Microsoft.Win32.SafeHandles;
 using Path = System.Windows.Shapes.Path;
 
 namespace Drone_Mission_Factory;

@@ -2,19 +2,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows;
-using System.Windows.Controls;
 using System.ComponentModel;
 using System;
 using GMap.NET;
 using GMap.NET.WindowsPresentation;
-using System.Threading;
 using Drone_Mission_Factory.MVVM.ViewModel;
 using Drone_Mission_Factory.MVVM.Model;
-using System.Xml.Serialization;
-using System.Xml.Linq;
 using GMap.NET.MapProviders;
-using System.Windows.Media.Media3D;
-using static Drone_Mission_Factory.MainWindow;
 
 namespace Drone_Mission_Factory
 {

@@ -12,7 +12,6 @@ using GMap.NET.MapProviders;
 using GMap.NET.WindowsPresentation;
 using Microsoft.Win32;
 using System.Windows.Controls;
-using System.Web;
 
 
 using Drone_Mission_Factory.MVVM.Model;

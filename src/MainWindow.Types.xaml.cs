@@ -1,23 +1,6 @@
 using System;
-using System.IO;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
-using System.Xml.Schema;
-using System.Xml.Serialization;
-using System.Xml.XPath;
-using GMap.NET;
-using System.Windows.Controls.Primitives;
-using GMap.NET.WindowsPresentation;
-using ListBox = System.Windows.Controls.ListBox;
-using TextBox = System.Windows.Controls.TextBox;
-using Color = System.Windows.Media.Color;
-using ColorConverter = System.Windows.Media.ColorConverter;
-using Microsoft.VisualBasic;
-using Application = System.Windows.Application;
-using MessageBox = System.Windows.MessageBox;
-using System.CodeDom;
 
 namespace Drone_Mission_Factory
 {
