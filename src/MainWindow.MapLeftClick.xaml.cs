@@ -142,8 +142,8 @@ namespace Drone_Mission_Factory
 							}
 
 
-							// Marker spacing comes from _splitMarkersIntermediateMarkerDistance.
-							var listOfPoints = LocationHelper.FindPointsAlongLine(source, destination, appSettings._splitMarkersIntermediateMarkerDistance);
+							// Marker spacing comes from SplitMarkersIntermediateMarkerDistance.
+							var listOfPoints = LocationHelper.FindPointsAlongLine(source, destination, appSettings.SplitMarkersIntermediateMarkerDistance);
 							if (direction == true)
 							{
 								// Inserting each point at the same index in reverse order leaves

@@ -359,19 +359,19 @@ namespace Drone_Mission_Factory
                 // Finds the combobox that we are executing this for
                 var myControl = (System.Windows.Controls.ComboBox) FindName("DMFSettingsUnselectedMarkerColour");
                 // Gets the combobox selected item and removes the added text that C# adds on.
-                var comboBoxItem = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
+                var colourName = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("UnselectedMarkerColour", comboBoxItem);
+                UpdateOrCreateIniValue("UnselectedMarkerColour", colourName);
 
                 // Converts the colour name to a colour.
-                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(colourName);
                 // ConvertFromString throws for a name WPF does not recognise, so this assignment
                 // only happens for a valid colour name. The INI write above happens first, before
                 // that check. ComboBoxItem.ToString() has the form
                 // "System.Windows.Controls.ComboBoxItem: Red", which is why the prefix is stripped
                 // before use.
-                appSettings.UnselectedMarkerColour = comboBoxItem;
+                appSettings.UnselectedMarkerColour = colourName;
             }
         }
 
@@ -386,16 +386,16 @@ namespace Drone_Mission_Factory
                 // Finds the combobox that we are executing this for
                 var myControl = (System.Windows.Controls.ComboBox) FindName("DMFSettingsSelectedFirstMarkerColour");
                 // Gets the combobox selected item and removes the added text that C# adds on.
-                var comboBoxItem = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
+                var colourName = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("SelectedFirstMarkerColour", comboBoxItem);
+                UpdateOrCreateIniValue("SelectedFirstMarkerColour", colourName);
 
                 // Converts the colour name to a colour.
-                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(colourName);
                 // Same order as the unselected marker handler: INI first, then the name is parsed,
                 // then appSettings is set only if parsing succeeded.
-                appSettings.SelectedFirstMarkerColour = comboBoxItem;
+                appSettings.SelectedFirstMarkerColour = colourName;
             }
         }
 
@@ -410,16 +410,16 @@ namespace Drone_Mission_Factory
                 // Finds the combobox that we are executing this for
                 var myControl = (System.Windows.Controls.ComboBox) FindName("DMFSettingsCurrentlySelectedMarkerColour");
                 // Gets the combobox selected item and removes the added text that C# adds on.
-                var comboBoxItem = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
+                var colourName = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", comboBoxItem);
+                UpdateOrCreateIniValue("CurrentlySelectedMarkerColour", colourName);
 
                 // Converts the colour name to a colour.
-                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(colourName);
                 // Set only after ConvertFromString accepts the name. The INI key is already
                 // written at this point.
-                appSettings.CurrentlySelectedMarkerColour = comboBoxItem;
+                appSettings.CurrentlySelectedMarkerColour = colourName;
             }
         }
 
@@ -435,16 +435,16 @@ namespace Drone_Mission_Factory
                 // Finds the combobox that we are executing this for
                 var myControl = (System.Windows.Controls.ComboBox) FindName("DMFSettingsSelectedMarkerColour");
                 // Gets the combobox selected item and removes the added text that C# adds on.
-                var comboBoxItem = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
+                var colourName = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("SelectedMarkerColour", comboBoxItem);
+                UpdateOrCreateIniValue("SelectedMarkerColour", colourName);
 
                 // Converts the colour name to a colour.
-                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(colourName);
                 // Same rule as the other colour handlers: an unrecognised name stops here, after
                 // the INI write.
-                appSettings.SelectedMarkerColour = comboBoxItem;
+                appSettings.SelectedMarkerColour = colourName;
             }
         }
 
@@ -459,16 +459,16 @@ namespace Drone_Mission_Factory
                 // Finds the combobox that we are executing this for
                 var myControl = (System.Windows.Controls.ComboBox) FindName("DMFSettingsSelectedPolygonColour");
                 // Gets the combobox selected item and removes the added text that C# adds on.
-                var comboBoxItem = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
+                var colourName = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("SelectedPolygonColour", comboBoxItem);
+                UpdateOrCreateIniValue("SelectedPolygonColour", colourName);
 
                 // Converts the colour name to a colour.
-                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(colourName);
                 // Stored as the colour name string, not as the parsed Color. Readers must convert
                 // it again.
-                appSettings.SelectedPolygonColour = comboBoxItem;
+                appSettings.SelectedPolygonColour = colourName;
             }
         }
 
@@ -483,15 +483,15 @@ namespace Drone_Mission_Factory
                 // Finds the combobox that we are executing this for
                 var myControl = (System.Windows.Controls.ComboBox) FindName("DMFSettingsUnselectedPolygonColour");
                 // Gets the combobox selected item and removes the added text that C# adds on.
-                var comboBoxItem = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
+                var colourName = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("UnselectedPolygonColour", comboBoxItem);
+                UpdateOrCreateIniValue("UnselectedPolygonColour", colourName);
 
                 // Converts the colour name to a colour.
-                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(colourName);
                 // Reached only when the stripped item text is a colour name WPF can parse.
-                appSettings.UnselectedPolygonColour = comboBoxItem;
+                appSettings.UnselectedPolygonColour = colourName;
             }
         }
 
@@ -506,16 +506,16 @@ namespace Drone_Mission_Factory
                 // Finds the combobox that we are executing this for
                 var myControl = (System.Windows.Controls.ComboBox) FindName("DMFSettingsMovingMarkerColour");
                 // Gets the combobox selected item and removes the added text that C# adds on.
-                var comboBoxItem = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
+                var colourName = myControl.SelectedItem.ToString().Replace("System.Windows.Controls.ComboBoxItem: ", "");
 
                 // Update or create the corresponding INI file value.
-                UpdateOrCreateIniValue("MovingMarkerColour", comboBoxItem);
+                UpdateOrCreateIniValue("MovingMarkerColour", colourName);
 
                 // Converts the colour name to a colour.
-                System.Windows.Media.ColorConverter.ConvertFromString(comboBoxItem);
+                System.Windows.Media.ColorConverter.ConvertFromString(colourName);
                 // Same rule as the other colour handlers: the INI holds the name before parsing,
                 // and appSettings gets it only after parsing succeeds.
-                appSettings.MovingMarkerColour = comboBoxItem;
+                appSettings.MovingMarkerColour = colourName;
             }
         }
         #endregion Colours
