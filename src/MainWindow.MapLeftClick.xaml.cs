@@ -44,17 +44,17 @@ namespace Drone_Mission_Factory
 				point1.Lng = localPoint.Lng;
 				point1.PolygonID = rectangularShape.PolygonID;
 				var coordinateCalculator = new CoordinateCalculator(6371); //Defines coordinates calculator as starting at a desired point.
-				(double newX1, double newY1) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "E", 0.5);
-				point2.Lat = newX1;
-				point2.Lng = newY1;
+				(double eastLat, double eastLng) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "E", 0.5);
+				point2.Lat = eastLat;
+				point2.Lng = eastLng;
 				point2.PolygonID = rectangularShape.PolygonID;
-				(double newX2, double newY2) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "S", 0.5);
-				point3.Lat = newX2;
-				point3.Lng = newY2;
+				(double southLat, double southLng) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "S", 0.5);
+				point3.Lat = southLat;
+				point3.Lng = southLng;
 				point3.PolygonID = rectangularShape.PolygonID;
-				(double newX3, double newY3) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "SE", 0.5 * Math.Sqrt(2));
-				point4.Lat = newX3;
-				point4.Lng = newY3;
+				(double southEastLat, double southEastLng) = coordinateCalculator.CalculateCoordinate(localPoint.Lat, localPoint.Lng, "SE", 0.5 * Math.Sqrt(2));
+				point4.Lat = southEastLat;
+				point4.Lng = southEastLng;
 				point4.PolygonID = rectangularShape.PolygonID;
 
 				string marker1 = CreateMarker(point1, true, rectangularShape.PolygonID);
@@ -262,21 +262,21 @@ namespace Drone_Mission_Factory
 							var (newSingleOperatingAreaPoints, newSliceOperatingAreaPoints) = UnzipPolygon(_SelectedOperatingArea, _SelectedOperatingAreaMarker.MarkerID, locatedItem.MarkerID, newPolygon.PolygonID);
 
 							//Sift through all of our markers and match them to the smaller polygon they need to be married to.  
-							foreach (var tmpMarker in mapView.Markers)
+							foreach (var marker in mapView.Markers)
 							{
 								// The type must match GMapMarker exactly, so polygons in the same
 								// collection are skipped.
-								if (tmpMarker.GetType() == typeof(GMapMarker)) 
+								if (marker.GetType() == typeof(GMapMarker)) 
 								{ 
-									if (tmpMarker.PolygonID == _SelectedOperatingArea.PolygonID)
+									if (marker.PolygonID == _SelectedOperatingArea.PolygonID)
 									{
 										
 										foreach(var newPoint in newSliceOperatingAreaPoints)
 										{
-											if (newPoint.MarkerID == tmpMarker.MarkerID)
+											if (newPoint.MarkerID == marker.MarkerID)
 											{
-												tmpMarker.PolygonID = newPolygon.PolygonID;
-												Trace.WriteLine("Reassigning " + tmpMarker.PolygonID + " to " + newPolygon.PolygonID);
+												marker.PolygonID = newPolygon.PolygonID;
+												Trace.WriteLine("Reassigning " + marker.PolygonID + " to " + newPolygon.PolygonID);
 											}
 										}
 									}

@@ -694,7 +694,7 @@ namespace Drone_Mission_Factory
                         // The point list is rebuilt with the new IsFirst flags, keeping only
                         // points whose PolygonID matches the area. Saving afterwards makes the KML
                         // ring start at the chosen point.
-                        List<PointLatLng> pllg = new List<PointLatLng>();
+                        List<PointLatLng> rebuiltPoints = new List<PointLatLng>();
                         for (int i = 0; i < _SelectedOperatingArea.Points.Count; i++)
                         {
                             var cursor = _SelectedOperatingArea.Points[i];
@@ -708,11 +708,11 @@ namespace Drone_Mission_Factory
                                 {
                                     newPoint.IsFirst = false;
                                 }
-                                pllg.Add(newPoint);
+                                rebuiltPoints.Add(newPoint);
                             }
                         }
                         _SelectedOperatingArea.Points.Clear();
-                        _SelectedOperatingArea.Points = pllg;
+                        _SelectedOperatingArea.Points = rebuiltPoints;
 
 
 

@@ -312,14 +312,14 @@ public partial class MainWindow : Window
 
             // The end point opens the second run. It gets its own new first-style marker, so the
             // two runs do not share a marker ID at that corner.
-            string endPointMarkerID2 = CreateMarker(
+            string newCornerMarkerID = CreateMarker(
                 sourcePolygon.Points[endMarkerIndexInList],
                 true,
                 sourcePolygon.PolygonID
             );
 
             PointLatLng newPoint2 = sourcePolygon.Points[endMarkerIndexInList];
-            newPoint2.MarkerID = endPointMarkerID2;
+            newPoint2.MarkerID = newCornerMarkerID;
             newPoint2.PolygonID = sourcePolygon.PolygonID;
             PolyEndPoints.Add(newPoint2);
 
@@ -336,12 +336,12 @@ public partial class MainWindow : Window
                 // marker for the same reason.
                 if (i == wideGapCount)
                 {
-                    endPointMarkerID2 = CreateMarker(
+                    newCornerMarkerID = CreateMarker(
                         sourcePolygon.Points[currentPointIndex],
                         false,
                         sourcePolygon.PolygonID
                     );
-                    newPoint3.MarkerID = endPointMarkerID2;
+                    newPoint3.MarkerID = newCornerMarkerID;
                     PolyEndPoints.Add(newPoint3);
                 }
                 else
